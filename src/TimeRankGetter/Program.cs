@@ -43,7 +43,7 @@ namespace TimeRankGetter
                 }
                 // This runs whether or not the wait succeeded. The target name is the application
                 // file name with every ".exe" replaced, so "App.exe" becomes "App.old".
-                ValriTia.FileAccess.DeleteFileSync(ValriTia.Define.ApplicationFileName.Replace(".exe", ".old"));
+                ValriTia.FileAccess.DeleteFileSync(Define.ApplicationFileName.Replace(".exe", ".old"));
             }
 
             AppDomain currentDomain = AppDomain.CurrentDomain;

@@ -34,7 +34,7 @@ namespace ValriTia
 					wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
 					try
 					{
-						resJson = wc.UploadString("https://cp.service.example/api/table:m_group/mode:select/", "json=" + EncryptJsonString(prmJson));
+						resJson = wc.UploadString(Url + "table:m_group/mode:select/", "json=" + EncryptJsonString(prmJson));
 						resJson = DecryptJsonString(resJson);
 					}
 					catch (Exception ex)
@@ -141,7 +141,7 @@ namespace ValriTia
 					wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
 					try
 					{
-						resJson = wc.UploadString("https://cp.service.example/api/table:m_group/mode:delete/", "json=" + EncryptJsonString(prmJson));
+						resJson = wc.UploadString(Url + "table:m_group/mode:delete/", "json=" + EncryptJsonString(prmJson));
 					}
 					catch (Exception ex)
 					{
@@ -185,7 +185,7 @@ namespace ValriTia
 					{
 						try
 						{
-							resJson = wc.UploadString("https://cp.service.example/api/table:m_theme/mode:find/limit:5000/page:" + i.ToString() + "/", "json=");
+							resJson = wc.UploadString(Url + "table:m_theme/mode:find/limit:5000/page:" + i.ToString() + "/", "json=");
 
 							if(resJson == "1011")
 							{
@@ -316,7 +316,7 @@ namespace ValriTia
 					wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
 					try
 					{
-						resJson = wc.UploadString("https://cp.service.example/api/table:m_theme/mode:select/", "json=" + EncryptJsonString(prmJson));
+						resJson = wc.UploadString(Url + "table:m_theme/mode:select/", "json=" + EncryptJsonString(prmJson));
 						resJson = DecryptJsonString(resJson);
 					}
 					catch (Exception ex)
@@ -436,7 +436,7 @@ namespace ValriTia
 					wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
 					try
 					{
-						resJson = wc.UploadString("https://cp.service.example/api/table:m_theme/mode:update/", "json=" + EncryptJsonString(prmJson));
+						resJson = wc.UploadString(Url + "table:m_theme/mode:update/", "json=" + EncryptJsonString(prmJson));
 					}
 					catch (Exception ex)
 					{
@@ -483,7 +483,7 @@ namespace ValriTia
 					wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
 					try
 					{
-						resJson = wc.UploadString("https://cp.service.example/api/table:m_theme/mode:insert/", "json=" + EncryptJsonString(prmJson));
+						resJson = wc.UploadString(Url + "table:m_theme/mode:insert/", "json=" + EncryptJsonString(prmJson));
 					}
 					catch (Exception ex)
 					{
@@ -522,7 +522,7 @@ namespace ValriTia
 					wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
 					try
 					{
-						resJson = wc.UploadString("https://cp.service.example/api/table:m_theme/mode:delete/", "json=" + EncryptJsonString(prmJson));
+						resJson = wc.UploadString(Url + "table:m_theme/mode:delete/", "json=" + EncryptJsonString(prmJson));
 					}
 					catch (Exception ex)
 					{
@@ -567,7 +567,7 @@ namespace ValriTia
 					wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
 					try
 					{
-						resJson = wc.UploadString("https://cp.service.example/api/table:t_shop_theme/mode:select/", "json=" + EncryptJsonString(prmJson));
+						resJson = wc.UploadString(Url + "table:t_shop_theme/mode:select/", "json=" + EncryptJsonString(prmJson));
 						resJson = DecryptJsonString(resJson);
 					}
 					catch (Exception ex)
@@ -692,7 +692,7 @@ namespace ValriTia
 					wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
 					try
 					{
-						resJson = wc.UploadString("https://cp.service.example/api/table:t_shop_theme/mode:select/", "json=" + EncryptJsonString(prmJson));
+						resJson = wc.UploadString(Url + "table:t_shop_theme/mode:select/", "json=" + EncryptJsonString(prmJson));
 						resJson = DecryptJsonString(resJson);
 					}
 					catch (Exception ex)
@@ -818,7 +818,7 @@ namespace ValriTia
 					wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
 					try
 					{
-						resJson = wc.UploadString("https://cp.service.example/api/table:t_shop_theme/mode:select/", "json=" + EncryptJsonString(prmJson));
+						resJson = wc.UploadString(Url + "table:t_shop_theme/mode:select/", "json=" + EncryptJsonString(prmJson));
 						resJson = DecryptJsonString(resJson);
 					}
 					catch (Exception ex)
@@ -948,7 +948,7 @@ namespace ValriTia
 					wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
 					try
 					{
-						resJson = wc.UploadString("https://cp.service.example/api/table:t_shop_theme/mode:update/", "json=" + EncryptJsonString(prmJson));
+						resJson = wc.UploadString(Url + "table:t_shop_theme/mode:update/", "json=" + EncryptJsonString(prmJson));
 					}
 					catch (Exception ex)
 					{
@@ -995,7 +995,7 @@ namespace ValriTia
 					wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
 					try
 					{
-						resJson = wc.UploadString("https://cp.service.example/api/table:t_shop_theme/mode:insert/", "json=" + EncryptJsonString(prmJson));
+						resJson = wc.UploadString(Url + "table:t_shop_theme/mode:insert/", "json=" + EncryptJsonString(prmJson));
 					}
 					catch (Exception ex)
 					{
@@ -1035,7 +1035,7 @@ namespace ValriTia
 					wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
 					try
 					{
-						resJson = wc.UploadString("https://cp.service.example/api/table:t_shop_theme/mode:delete/", "json=" + EncryptJsonString(prmJson));
+						resJson = wc.UploadString(Url + "table:t_shop_theme/mode:delete/", "json=" + EncryptJsonString(prmJson));
 					}
 					catch (Exception ex)
 					{

@@ -32,14 +32,14 @@ namespace ValriTia
 
                 //ファイルストリーム
                 FileStream writer =
-                    new FileStream(prmDstFile, FileMode.Create, FileAccess.Write);
+                    new FileStream(prmDstFile, FileMode.Create, System.IO.FileAccess.Write);
 
                 //暗号化
                 //対称暗号アルゴリズムオブジェクトの作成
                 ICryptoTransform encryptor = rijndael.CreateEncryptor();
                 //CryptoStreamの作成
                 CryptoStream cs = new CryptoStream(writer, encryptor, CryptoStreamMode.Write);
-                FileStream reader = new FileStream(prmSrcFile, FileMode.Open, FileAccess.Read);
+                FileStream reader = new FileStream(prmSrcFile, FileMode.Open, System.IO.FileAccess.Read);
                 byte[] buffer = new byte[1024];
                 int l;
                 while ((l = reader.Read(buffer, 0, buffer.Length)) > 0)
@@ -76,14 +76,14 @@ namespace ValriTia
                 rijndael.IV = iv;
 
                 //復号化
-                FileStream reader = new FileStream(prmSrcFile, FileMode.Open, FileAccess.Read);
+                FileStream reader = new FileStream(prmSrcFile, FileMode.Open, System.IO.FileAccess.Read);
                 //対称暗号アルゴリズムオブジェクトの作成
                 ICryptoTransform decryptor = rijndael.CreateDecryptor();
                 //CryptoStreamの作成
                 CryptoStream cs = new CryptoStream(reader,
                     decryptor, CryptoStreamMode.Read);
 
-                FileStream writer = new FileStream(prmDstFile, FileMode.Create, FileAccess.Write);
+                FileStream writer = new FileStream(prmDstFile, FileMode.Create, System.IO.FileAccess.Write);
                 byte[] buffer = new byte[1024];
                 int l;
                 while ((l = cs.Read(buffer, 0, buffer.Length)) > 0)

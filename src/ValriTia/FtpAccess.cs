@@ -17,7 +17,7 @@ namespace ValriTia
         /// <summary>
         /// ＦＴＰホスト
         /// </summary>
-        public static string FtpHost = "203.0.113.10";
+        public static string FtpHost = System.Configuration.ConfigurationManager.AppSettings["FtpHost"] ?? "203.0.113.10";
         /// <summary>
         /// FTPルートのパス
         /// </summary>

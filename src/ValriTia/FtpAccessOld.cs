@@ -16,7 +16,7 @@ namespace ValriTia
     }
 
     //FTP URL
-    public static string FtpUrl = "ftp://files.example/public_html/Program/TimeRankList/";
+    public static string FtpUrl = System.Configuration.ConfigurationManager.AppSettings["FtpOldUrl"] ?? "ftp://files.example/public_html/Program/TimeRankList/";
     // ログインID 
     private static string loginId = "<FTP_LOGIN_ID>";
     // パスワード 
@@ -51,7 +51,7 @@ namespace ValriTia
         FtpWebResponse response = (FtpWebResponse)request.GetResponse();
         Stream reqStream = response.GetResponseStream();
 
-        FileStream fs = new FileStream(prmLocalPath, FileMode.Create, FileAccess.Write);
+        FileStream fs = new FileStream(prmLocalPath, FileMode.Create, System.IO.FileAccess.Write);
         byte[] buffer = new byte[1024];
 
         while (true)
@@ -92,7 +92,7 @@ namespace ValriTia
         request.UseBinary = useBinary;
 
         Stream reqStream = request.GetRequestStream();
-        FileStream fs = new FileStream(prmLocalPath, FileMode.Open, FileAccess.Read);
+        FileStream fs = new FileStream(prmLocalPath, FileMode.Open, System.IO.FileAccess.Read);
 
         byte[] buffer = new byte[1024];
 

@@ -44,7 +44,7 @@ namespace ValriTia
 
                     try
                     {
-                        rResponse = rWebClient.UploadString(@"https://cp.ranking-api.example/blapi/table:t_timerank/mode:insert/", "json=" + EncryptJsonString(rJson) + "");
+                        rResponse = rWebClient.UploadString(Url + @"table:t_timerank/mode:insert/", "json=" + EncryptJsonString(rJson) + "");
                     }
                     catch (System.Exception rex)
                     {
@@ -88,7 +88,7 @@ namespace ValriTia
 
                     try
                     {
-                        rResponse = rWebClient.UploadString(@"https://cp.ranking-api.example/blapi/table:t_timerank/mode:delete/", "json=" + EncryptJsonString(rJson) + "");
+                        rResponse = rWebClient.UploadString(Url + @"table:t_timerank/mode:delete/", "json=" + EncryptJsonString(rJson) + "");
                     }
                     catch (System.Exception rex)
                     {
@@ -135,7 +135,7 @@ namespace ValriTia
 
                     try
                     {
-                        rResponse = rWebClient.UploadString(@"https://cp.ranking-api.example/blapi/table:t_timerank_shopnum/mode:select/", "json=" + EncryptJsonString(rJson) + "");
+                        rResponse = rWebClient.UploadString(Url + @"table:t_timerank_shopnum/mode:select/", "json=" + EncryptJsonString(rJson) + "");
                         rResponse = DecryptJsonString(rResponse);
                     }
                     catch (System.Exception rex)
@@ -284,7 +284,7 @@ namespace ValriTia
 
                     try
                     {
-                        rResponse = rWebClient.UploadString(@"https://cp.ranking-api.example/blapi/table:t_timerank_shopnum/mode:insert/", "json=" + EncryptJsonString(rJson) + "");
+                        rResponse = rWebClient.UploadString(Url + @"table:t_timerank_shopnum/mode:insert/", "json=" + EncryptJsonString(rJson) + "");
                     }
                     catch (System.Exception rex)
                     {
@@ -336,7 +336,7 @@ namespace ValriTia
 
                     try
                     {
-                        rResponse = rWebClient.UploadString(@"https://cp.ranking-api.example/blapi/table:t_timerank_shopnum/mode:update/", "json=" + EncryptJsonString(rJson) + "");
+                        rResponse = rWebClient.UploadString(Url + @"table:t_timerank_shopnum/mode:update/", "json=" + EncryptJsonString(rJson) + "");
                     }
                     catch (System.Exception rex)
                     {
@@ -383,7 +383,7 @@ namespace ValriTia
 
                     try
                     {
-                        rResponse = rWebClient.UploadString(@"https://cp.ranking-api.example/blapi/table:t_timerank_state/mode:select/", "json=" + EncryptJsonString(rJson) + "");
+                        rResponse = rWebClient.UploadString(Url + @"table:t_timerank_state/mode:select/", "json=" + EncryptJsonString(rJson) + "");
                         rResponse = DecryptJsonString(rResponse);
                     }
                     catch (System.Exception rex)
@@ -545,7 +545,7 @@ namespace ValriTia
 
                     try
                     {
-                        rResponse = rWebClient.UploadString(@"https://cp.ranking-api.example/blapi/table:t_timerank_state/mode:select/", "json=" + EncryptJsonString(rJson) + "");
+                        rResponse = rWebClient.UploadString(Url + @"table:t_timerank_state/mode:select/", "json=" + EncryptJsonString(rJson) + "");
                         rResponse = DecryptJsonString(rResponse);
                     }
                     catch (System.Exception rex)
@@ -713,7 +713,7 @@ namespace ValriTia
 
                     try
                     {
-                        rResponse = rWebClient.UploadString(@"https://cp.ranking-api.example/blapi/table:t_timerank_state/mode:update/", "json=" + EncryptJsonString(rJson) + "");
+                        rResponse = rWebClient.UploadString(Url + @"table:t_timerank_state/mode:update/", "json=" + EncryptJsonString(rJson) + "");
                     }
                     catch (System.Exception rex)
                     {
@@ -765,7 +765,7 @@ namespace ValriTia
 
                     try
                     {
-                        rResponse = rWebClient.UploadString(@"https://cp.ranking-api.example/blapi/table:t_timerank_state/mode:insert/", "json=" + EncryptJsonString(rJson) + "");
+                        rResponse = rWebClient.UploadString(Url + @"table:t_timerank_state/mode:insert/", "json=" + EncryptJsonString(rJson) + "");
                     }
                     catch (System.Exception rex)
                     {
@@ -810,7 +810,7 @@ namespace ValriTia
 
                     try
                     {
-                        rResponse = rWebClient.UploadString(@"https://cp.ranking-api.example/blapi/table:t_timerank_state/mode:delete/", "json=" + EncryptJsonString(rJson) + "");
+                        rResponse = rWebClient.UploadString(Url + @"table:t_timerank_state/mode:delete/", "json=" + EncryptJsonString(rJson) + "");
                     }
                     catch (System.Exception rex)
                     {
@@ -854,7 +854,7 @@ namespace ValriTia
                     {
                         try
                         {
-                            rResponse = rWebClient.UploadString("https://cp.ranking-api.example/blapi/table:t_pageview/mode:find/limit:10000/page:" + rPage.ToString() + "/", "json=");
+                            rResponse = rWebClient.UploadString(Url + "table:t_pageview/mode:find/limit:10000/page:" + rPage.ToString() + "/", "json=");
                             if (rResponse == "1011")
                             {
                                 break;
@@ -1008,7 +1008,7 @@ namespace ValriTia
 
                     try
                     {
-                        rResponse = rWebClient.UploadString(@"https://cp.ranking-api.example/blapi/table:t_pageview/mode:select/", "json=" + EncryptJsonString(rJson) + "");
+                        rResponse = rWebClient.UploadString(Url + @"table:t_pageview/mode:select/", "json=" + EncryptJsonString(rJson) + "");
                         rResponse = DecryptJsonString(rResponse);
                     }
                     catch (System.Exception rex)
@@ -1157,7 +1157,7 @@ namespace ValriTia
 
                     try
                     {
-                        rResponse = rWebClient.UploadString(@"https://cp.ranking-api.example/blapi/table:t_pageview/mode:insert/", "json=" + EncryptJsonString(rJson) + "");
+                        rResponse = rWebClient.UploadString(Url + @"table:t_pageview/mode:insert/", "json=" + EncryptJsonString(rJson) + "");
                     }
                     catch (System.Exception rex)
                     {

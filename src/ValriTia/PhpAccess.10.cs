@@ -11,7 +11,7 @@ namespace ValriTia
     /// <summary>
     /// PHPアクセスクラス
     /// </summary>
-    public static class PhpAccess
+    public static partial class PhpAccess
     {
         /// <summary>
         /// t_pageviewの更新
@@ -47,7 +47,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        body = wc.UploadString("https://cp.service.example/blapi/table:t_pageview/mode:update/", "json=" + EncryptJsonString(json));
+                        body = wc.UploadString(Url + "table:t_pageview/mode:update/", "json=" + EncryptJsonString(json));
                     }
                     catch (Exception ex)
                     {
@@ -92,7 +92,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        body = wc.UploadString("https://cp.service.example/blapi/table:t_pageview/mode:delete/", "json=" + EncryptJsonString(json));
+                        body = wc.UploadString(Url + "table:t_pageview/mode:delete/", "json=" + EncryptJsonString(json));
                     }
                     catch (Exception ex)
                     {
@@ -134,7 +134,7 @@ namespace ValriTia
                 {
                     try
                     {
-                        body = wc.UploadString("https://cp.service.example/blapi/table:m_prefecture/mode:find/", "json=");
+                        body = wc.UploadString(Url + "table:m_prefecture/mode:find/", "json=");
                         body = DecryptJsonString(body);
                     }
                     catch (Exception ex)
@@ -237,7 +237,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        body = wc.UploadString("https://cp.service.example/blapi/table:m_prefecture/mode:insert/", "json=" + EncryptJsonString(json));
+                        body = wc.UploadString(Url + "table:m_prefecture/mode:insert/", "json=" + EncryptJsonString(json));
                     }
                     catch (Exception ex)
                     {
@@ -288,7 +288,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        body = wc.UploadString("https://cp.service.example/blapi/table:m_prefecture/mode:delete/", "json=" + EncryptJsonString(json));
+                        body = wc.UploadString(Url + "table:m_prefecture/mode:delete/", "json=" + EncryptJsonString(json));
                     }
                     catch (Exception ex)
                     {
@@ -329,7 +329,7 @@ namespace ValriTia
                 {
                     try
                     {
-                        bodyStr = web.UploadString("https://cp.service.example/blapi/table:m_server/mode:find/", "json=");
+                        bodyStr = web.UploadString(Url + "table:m_server/mode:find/", "json=");
                         bodyStr = DecryptJsonString(bodyStr);
                     }
                     catch (Exception ex)
@@ -448,7 +448,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        bodyStr = wc.UploadString("https://cp.service.example/blapi/table:m_server/mode:select/", "json=" + EncryptJsonString(sndData));
+                        bodyStr = wc.UploadString(Url + "table:m_server/mode:select/", "json=" + EncryptJsonString(sndData));
                         bodyStr = DecryptJsonString(bodyStr);
                     }
                     catch (Exception ex)
@@ -575,7 +575,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        body = wc.UploadString("https://cp.service.example/blapi/table:m_server/mode:insert/", "json=" + EncryptJsonString(json));
+                        body = wc.UploadString(Url + "table:m_server/mode:insert/", "json=" + EncryptJsonString(json));
                     }
                     catch (Exception ex)
                     {
@@ -627,7 +627,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        body = wc.UploadString("https://cp.service.example/blapi/table:m_server/mode:update/", "json=" + EncryptJsonString(json));
+                        body = wc.UploadString(Url + "table:m_server/mode:update/", "json=" + EncryptJsonString(json));
                     }
                     catch (Exception ex)
                     {
@@ -671,7 +671,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        body = wc.UploadString("https://cp.service.example/blapi/table:m_server/mode:delete/", "json=" + EncryptJsonString(json));
+                        body = wc.UploadString(Url + "table:m_server/mode:delete/", "json=" + EncryptJsonString(json));
                     }
                     catch (Exception ex)
                     {
@@ -788,7 +788,7 @@ namespace ValriTia
                 {
                     try
                     {
-                        body = wc.UploadString("https://cp.service.example/blapi/table:m_youbi/mode:find/", "json=");
+                        body = wc.UploadString(Url + "table:m_youbi/mode:find/", "json=");
                         body = DecryptJsonString(body);
                     }
                     catch (Exception ex)
@@ -884,7 +884,7 @@ namespace ValriTia
                     {
                         try
                         {
-                            body = wc.UploadString("https://cp.service.example/blapi/table:t_log/mode:find/limit:5000/page:" + pageCnt.ToString() + "/",
+                            body = wc.UploadString(Url + "table:t_log/mode:find/limit:5000/page:" + pageCnt.ToString() + "/",
                                 "json=");
                             if (body == "1011")
                             {

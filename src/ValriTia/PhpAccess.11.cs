@@ -33,7 +33,7 @@ namespace ValriTia
                     wc.Headers.Add(HttpRequestHeader.ContentType, "application/x-www-form-urlencoded");
                     try
                     {
-                        response = wc.UploadString("https://cp.shop-records.example/blapi/table:t_log/mode:select/", tmpJson);
+                        response = wc.UploadString(Url + "table:t_log/mode:select/", tmpJson);
                         response = DecryptJsonString(response);
                     }
                     catch (Exception ex)
@@ -159,7 +159,7 @@ namespace ValriTia
                     wc.Headers.Add(HttpRequestHeader.ContentType, "application/x-www-form-urlencoded");
                     try
                     {
-                        response = wc.UploadString("https://cp.shop-records.example/blapi/table:t_log/mode:select/", tmpJson);
+                        response = wc.UploadString(Url + "table:t_log/mode:select/", tmpJson);
                         response = DecryptJsonString(response);
                     }
                     catch (Exception ex)
@@ -291,7 +291,7 @@ namespace ValriTia
                     wc.Headers.Add(HttpRequestHeader.ContentType, "application/x-www-form-urlencoded");
                     try
                     {
-                        response = wc.UploadString("https://cp.shop-records.example/blapi/table:t_log/mode:insert/", tmpJson);
+                        response = wc.UploadString(Url + "table:t_log/mode:insert/", tmpJson);
                     }
                     catch (Exception ex)
                     {
@@ -341,7 +341,7 @@ namespace ValriTia
                     wc.Headers.Add(HttpRequestHeader.ContentType, "application/x-www-form-urlencoded");
                     try
                     {
-                        response = wc.UploadString("https://cp.shop-records.example/blapi/table:t_kuuseki/mode:select/", tmpJson);
+                        response = wc.UploadString(Url + "table:t_kuuseki/mode:select/", tmpJson);
                         response = DecryptJsonString(response);
                     }
                     catch (Exception ex)
@@ -481,7 +481,7 @@ namespace ValriTia
                     wc.Headers.Add(HttpRequestHeader.ContentType, "application/x-www-form-urlencoded");
                     try
                     {
-                        response = wc.UploadString("https://cp.shop-records.example/blapi/table:t_kuuseki/mode:select/", tmpJson);
+                        response = wc.UploadString(Url + "table:t_kuuseki/mode:select/", tmpJson);
                         response = DecryptJsonString(response);
                     }
                     catch (Exception ex)
@@ -628,7 +628,7 @@ namespace ValriTia
                     wc.Headers.Add(HttpRequestHeader.ContentType, "application/x-www-form-urlencoded");
                     try
                     {
-                        response = wc.UploadString("https://cp.shop-records.example/blapi/table:t_kuuseki/mode:insert/", tmpJson);
+                        response = wc.UploadString(Url + "table:t_kuuseki/mode:insert/", tmpJson);
                     }
                     catch (Exception ex)
                     {
@@ -674,7 +674,7 @@ namespace ValriTia
                     wc.Headers.Add(HttpRequestHeader.ContentType, "application/x-www-form-urlencoded");
                     try
                     {
-                        response = wc.UploadString("https://cp.shop-records.example/blapi/table:t_kuuseki/mode:delete/", tmpJson);
+                        response = wc.UploadString(Url + "table:t_kuuseki/mode:delete/", tmpJson);
                     }
                     catch (Exception ex)
                     {
@@ -720,7 +720,7 @@ namespace ValriTia
                     {
                         try
                         {
-                            response = wc.UploadString("https://cp.shop-records.example/blapi/table:t_error/mode:find/limit:5000/page:" + pageLoop.ToString() + "/", "json=");
+                            response = wc.UploadString(Url + "table:t_error/mode:find/limit:5000/page:" + pageLoop.ToString() + "/", "json=");
                             if (response == "1011")
                             {
                                 //ページオーバー
@@ -888,7 +888,7 @@ namespace ValriTia
                     wc.Headers.Add(HttpRequestHeader.ContentType, "application/x-www-form-urlencoded");
                     try
                     {
-                        response = wc.UploadString("https://cp.shop-records.example/blapi/table:t_error/mode:select/", tmpJson);
+                        response = wc.UploadString(Url + "table:t_error/mode:select/", tmpJson);
                         response = DecryptJsonString(response);
                     }
                     catch (Exception ex)
@@ -1039,7 +1039,7 @@ namespace ValriTia
                     wc.Headers.Add(HttpRequestHeader.ContentType, "application/x-www-form-urlencoded");
                     try
                     {
-                        response = wc.UploadString("https://cp.shop-records.example/blapi/table:t_error/mode:select/", tmpJson);
+                        response = wc.UploadString(Url + "table:t_error/mode:select/", tmpJson);
                         response = DecryptJsonString(response);
                     }
                     catch (Exception ex)

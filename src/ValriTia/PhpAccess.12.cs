@@ -52,7 +52,7 @@ namespace ValriTia
                     try
                     {
                         // URL&パラメータを指定してPHPにJson文字列で送信
-                        strResponse = wc.UploadString("https://cp.service-api.example/blapi/table:t_error/mode:select/", "json=" + EncryptJsonString(strJsonKey));
+                        strResponse = wc.UploadString(Url + "table:t_error/mode:select/", "json=" + EncryptJsonString(strJsonKey));
                         strResponse = DecryptJsonString(strResponse);
                     }
                     catch (Exception ex)
@@ -207,7 +207,7 @@ namespace ValriTia
                     try
                     {
                         // URL&パラメータを指定してPHPにJson文字列で送信
-                        strResponse = wc.UploadString("https://cp.service-api.example/blapi/table:t_error/mode:insert/", "json=" + EncryptJsonString(strJsonKey));
+                        strResponse = wc.UploadString(Url + "table:t_error/mode:insert/", "json=" + EncryptJsonString(strJsonKey));
                     }
                     catch (Exception ex)
                     {
@@ -262,7 +262,7 @@ namespace ValriTia
                     try
                     {
                         // URL&パラメータを指定してPHPにJson文字列で送信
-                        strResponse = wc.UploadString("https://cp.service-api.example/blapi/table:t_error/mode:update/", "json=" + EncryptJsonString(strJsonKey));
+                        strResponse = wc.UploadString(Url + "table:t_error/mode:update/", "json=" + EncryptJsonString(strJsonKey));
                     }
                     catch (Exception ex)
                     {
@@ -313,7 +313,7 @@ namespace ValriTia
                     try
                     {
                         // URL&パラメータを指定してPHPにJson文字列で送信
-                        strResponse = wc.UploadString("https://cp.service-api.example/blapi/table:t_error/mode:delete/", "json=" + EncryptJsonString(strJsonKey));
+                        strResponse = wc.UploadString(Url + "table:t_error/mode:delete/", "json=" + EncryptJsonString(strJsonKey));
                     }
                     catch (Exception ex)
                     {
@@ -363,7 +363,7 @@ namespace ValriTia
                     try
                     {
                         // URL&パラメータを指定してPHPにJson文字列で送信
-                        strResponse = wc.UploadString("https://cp.service-api.example/blapi/table:t_error/mode:delete/", "json=" + EncryptJsonString(strJsonKey));
+                        strResponse = wc.UploadString(Url + "table:t_error/mode:delete/", "json=" + EncryptJsonString(strJsonKey));
                     }
                     catch (Exception ex)
                     {
@@ -410,7 +410,7 @@ namespace ValriTia
                     try
                     {
                         // URL&パラメータを指定してPHPにJson文字列で送信
-                        strResponse = wc.UploadString("https://cp.service-api.example/blapi/table:m_syoukai/mode:find/", "json=");
+                        strResponse = wc.UploadString(Url + "table:m_syoukai/mode:find/", "json=");
                         strResponse = DecryptJsonString(strResponse);
                     }
                     catch (Exception ex)
@@ -464,7 +464,7 @@ namespace ValriTia
                     try
                     {
                         // URL&パラメータを指定してPHPにJson文字列で送信
-                        strResponse = wc.UploadString("https://cp.service-api.example/blapi/table:m_syoukai/mode:select/", "json=" + EncryptJsonString(strJsonKey));
+                        strResponse = wc.UploadString(Url + "table:m_syoukai/mode:select/", "json=" + EncryptJsonString(strJsonKey));
                         strResponse = DecryptJsonString(strResponse);
                     }
                     catch (Exception ex)
@@ -528,7 +528,7 @@ namespace ValriTia
                     try
                     {
                         // URL&パラメータを指定してPHPにJson文字列で送信
-                        strResponse = wc.UploadString("https://cp.service-api.example/blapi/table:m_syoukai/mode:insert/", "json=" + EncryptJsonString(strJsonKey));
+                        strResponse = wc.UploadString(Url + "table:m_syoukai/mode:insert/", "json=" + EncryptJsonString(strJsonKey));
                     }
                     catch (Exception ex)
                     {
@@ -580,7 +580,7 @@ namespace ValriTia
                     try
                     {
                         // URL&パラメータを指定してPHPにJson文字列で送信
-                        strResponse = wc.UploadString("https://cp.service-api.example/blapi/table:m_syoukai/mode:update/", "json=" + EncryptJsonString(strJsonKey));
+                        strResponse = wc.UploadString(Url + "table:m_syoukai/mode:update/", "json=" + EncryptJsonString(strJsonKey));
                     }
                     catch (Exception ex)
                     {
@@ -626,7 +626,7 @@ namespace ValriTia
                     try
                     {
                         // URL&パラメータを指定してPHPにJson文字列で送信
-                        strResponse = wc.UploadString("https://cp.service-api.example/blapi/table:m_syoukai/mode:delete/", "json=" + EncryptJsonString(strJsonKey));
+                        strResponse = wc.UploadString(Url + "table:m_syoukai/mode:delete/", "json=" + EncryptJsonString(strJsonKey));
                     }
                     catch (Exception ex)
                     {
@@ -813,7 +813,7 @@ namespace ValriTia
                 {
                     // HTMLを取得
                     wc.Encoding = System.Text.Encoding.GetEncoding("utf-8");
-                    strLines = wc.DownloadString("http://portal.example/Program/php/getThemelist.php");
+                    strLines = wc.DownloadString(ServerAddress.PhpGetThemeList);
                     strLines = strLines.Replace("\r\n", ""); //改行削除
                     strLines = strLines.Replace("\n", "");   //改行削除
                 }
@@ -847,7 +847,7 @@ namespace ValriTia
                     postValues.Add("No", prmNumber);
                     postValues.Add("Err", prmErrorText);
 
-                    wc.UploadValues("http://portal.example/Program/php/updateThemelistErr.php",
+                    wc.UploadValues(ServerAddress.PhpUpdateThemeListErr,
                        postValues);
                 }
             }
@@ -881,7 +881,7 @@ namespace ValriTia
                     postValues.Add("OldDate", prmOldDateStr);
                     postValues.Add("NewDate", prmNewDateStr);
 
-                    wc.UploadValues("http://portal.example/Program/php/updateProcessingday.php",
+                    wc.UploadValues(ServerAddress.PhpUpdateProcessingDay,
                        postValues);
                 }
             }
@@ -908,7 +908,7 @@ namespace ValriTia
                 {
                     // HTMLを取得
                     wc.Encoding = System.Text.Encoding.GetEncoding("utf-8");
-                    strLines = wc.DownloadString("http://portal.example/Program/php/getProcessingday.php");
+                    strLines = wc.DownloadString(ServerAddress.PhpGetProcessingDay);
                     strLines = strLines.Replace("\r\n", ""); //改行削除
                     strLines = strLines.Replace("\n", "");   //改行削除
                 }

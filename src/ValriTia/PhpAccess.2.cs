@@ -38,7 +38,7 @@ namespace ValriTia
 
                     try
                     {
-                        postResult = webClient.UploadString("https://portal.example/blapi/table:m_shop/mode:find/limit:1000/page:" + pageNum.ToString() + "/"
+                        postResult = webClient.UploadString(Url + "table:m_shop/mode:find/limit:1000/page:" + pageNum.ToString() + "/"
                                                             , "json=");
                         if (postResult == "1011")
                         {
@@ -279,7 +279,7 @@ namespace ValriTia
 
                 try
                 {
-                    postResult = webClient.UploadString("https://portal.example/blapi/table:m_shop/mode:select/"
+                    postResult = webClient.UploadString(Url + "table:m_shop/mode:select/"
                                                         , "json=" + EncryptJsonString(json));
 
                     // 復号化
@@ -514,7 +514,7 @@ namespace ValriTia
 
                 try
                 {
-                    postResult = webClient.UploadString("https://portal.example/blapi/table:m_shop/mode:select/"
+                    postResult = webClient.UploadString(Url + "table:m_shop/mode:select/"
                                                         , "json=" + EncryptJsonString(json));
 
                     // 復号化
@@ -748,7 +748,7 @@ namespace ValriTia
 
                 try
                 {
-                    postResult = webClient.UploadString("https://portal.example/blapi/table:m_shop/mode:select/"
+                    postResult = webClient.UploadString(Url + "table:m_shop/mode:select/"
                                                         , "json=" + EncryptJsonString(json));
 
                     // 復号化
@@ -996,7 +996,7 @@ namespace ValriTia
 
                 try
                 {
-                    postResult = webClient.UploadString("https://portal.example/blapi/table:m_shop/mode:update/"
+                    postResult = webClient.UploadString(Url + "table:m_shop/mode:update/"
                                                         , "json=" + EncryptJsonString(json));
                     
                 }
@@ -1049,7 +1049,7 @@ namespace ValriTia
 
                 try
                 {
-                    postResult = webClient.UploadString("https://portal.example/blapi/table:m_shop/mode:delete/"
+                    postResult = webClient.UploadString(Url + "table:m_shop/mode:delete/"
                                                         , "json=" + EncryptJsonString(json));
 
                 }

@@ -32,7 +32,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        dString = wc.UploadString("https://cp.example/blapi/table:t_timerank_timer/mode:select/", "json=" + EncryptJsonString(jString));
+                        dString = wc.UploadString(Url + "table:t_timerank_timer/mode:select/", "json=" + EncryptJsonString(jString));
                         dString = DecryptJsonString(dString);
                     }
                     catch (Exception e)
@@ -198,7 +198,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        dString = wc.UploadString("https://cp.example/blapi/table:t_timerank_timer/mode:update/", "json=" + EncryptJsonString(jString));
+                        dString = wc.UploadString(Url + "table:t_timerank_timer/mode:update/", "json=" + EncryptJsonString(jString));
                     }
                     catch (Exception e)
                     {
@@ -242,7 +242,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        dString = wc.UploadString("https://cp.example/blapi/table:t_timerank_timer/mode:insert/", "json=" + EncryptJsonString(jString));
+                        dString = wc.UploadString(Url + "table:t_timerank_timer/mode:insert/", "json=" + EncryptJsonString(jString));
                     }
                     catch (Exception e)
                     {
@@ -279,7 +279,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        dString = wc.UploadString("https://cp.example/blapi/table:t_timerank_timer/mode:delete/", "json=" + EncryptJsonString(jString));
+                        dString = wc.UploadString(Url + "table:t_timerank_timer/mode:delete/", "json=" + EncryptJsonString(jString));
                     }
                     catch (Exception e)
                     {
@@ -317,7 +317,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        dString = wc.UploadString("https://cp.example/blapi/table:t_timerank_timer/mode:delete/", "json=" + EncryptJsonString(jString));
+                        dString = wc.UploadString(Url + "table:t_timerank_timer/mode:delete/", "json=" + EncryptJsonString(jString));
                     }
                     catch (Exception e)
                     {
@@ -381,7 +381,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        dString = wc.UploadString("https://cp.example/blapi/table:t_timer_template/mode:select/", "json=" + EncryptJsonString(jString));
+                        dString = wc.UploadString(Url + "table:t_timer_template/mode:select/", "json=" + EncryptJsonString(jString));
                         dString = DecryptJsonString(dString);
                     }
                     catch (Exception e)
@@ -981,7 +981,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        dString = wc.UploadString("https://cp.example/blapi/table:t_timer_template/mode:insert/", "json=" + EncryptJsonString(jString));
+                        dString = wc.UploadString(Url + "table:t_timer_template/mode:insert/", "json=" + EncryptJsonString(jString));
                     }
                     catch (Exception e)
                     {

@@ -8,8 +8,6 @@ using System.Windows.Forms;
 using System.Net;
 using System.IO;
 using System.Web.Script.Serialization;
-using CommonBase.Classes;
-using CommonBase.Statics;
 using System.Data.Common;
 using System.Runtime.Serialization.Json;
 using Newtonsoft.Json;
@@ -59,7 +57,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        response = wc.UploadString("https://cp.service.example/blapi/table:t_timer_template/mode:update/", "json=" + EncryptJsonString(requestJsonString));
+                        response = wc.UploadString(Url + "table:t_timer_template/mode:update/", "json=" + EncryptJsonString(requestJsonString));
                     }
                     catch (Exception exc)
                     {
@@ -101,7 +99,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        response = wc.UploadString("https://cp.service.example/blapi/table:t_timer_template/mode:delete/", "json=" + EncryptJsonString(requestJsonString));
+                        response = wc.UploadString(Url + "table:t_timer_template/mode:delete/", "json=" + EncryptJsonString(requestJsonString));
                     }
                     catch (Exception exc)
                     {
@@ -142,7 +140,7 @@ namespace ValriTia
                 {
                     try
                     {
-                        response = wc.UploadString("https://cp.service.example/blapi/table:v_timer/mode:find/", "json=");
+                        response = wc.UploadString(Url + "table:v_timer/mode:find/", "json=");
                         response = DecryptJsonString(response);
                     }
                     catch (Exception exc)
@@ -288,7 +286,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        response = wc.UploadString("https://cp.service.example/blapi/table:v_timer/mode:select/", "json=" + EncryptJsonString(requestJsonString));
+                        response = wc.UploadString(Url + "table:v_timer/mode:select/", "json=" + EncryptJsonString(requestJsonString));
                         response = DecryptJsonString(response);
                     }
                     catch (Exception exc)
@@ -440,7 +438,7 @@ namespace ValriTia
                     {
                         try
                         {
-                            response = wc.UploadString("https://cp.service.example/blapi/table:t_topics/mode:find/limit:10000/page:" + loopPage.ToString() + "/", "json=");
+                            response = wc.UploadString(Url + "table:t_topics/mode:find/limit:10000/page:" + loopPage.ToString() + "/", "json=");
                             if (response == "1011")
                             {
                                 break;
@@ -589,7 +587,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        response = wc.UploadString("https://cp.service.example/blapi/table:t_topics/mode:select/", "json=" + EncryptJsonString(requestJsonString));
+                        response = wc.UploadString(Url + "table:t_topics/mode:select/", "json=" + EncryptJsonString(requestJsonString));
                         response = DecryptJsonString(response);
                     }
                     catch (Exception exc)
@@ -733,7 +731,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        response = wc.UploadString("https://cp.service.example/blapi/table:t_topics/mode:select/", "json=" + EncryptJsonString(requestJsonString));
+                        response = wc.UploadString(Url + "table:t_topics/mode:select/", "json=" + EncryptJsonString(requestJsonString));
                         response = DecryptJsonString(response);
                     }
                     catch (Exception exc)
@@ -873,7 +871,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        response = wc.UploadString("https://cp.service.example/blapi/table:t_topics/mode:select_multi/", "json=" + EncryptJsonString(requestJsonString));
+                        response = wc.UploadString(Url + "table:t_topics/mode:select_multi/", "json=" + EncryptJsonString(requestJsonString));
                         response = DecryptJsonString(response);
                     }
                     catch (Exception exc)
@@ -933,7 +931,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        response = wc.UploadString("https://cp.service.example/blapi/table:t_topics/mode:insert/", "json=" + EncryptJsonString(requestJsonString));
+                        response = wc.UploadString(Url + "table:t_topics/mode:insert/", "json=" + EncryptJsonString(requestJsonString));
                     }
                     catch (Exception exc)
                     {
@@ -990,7 +988,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        response = wc.UploadString("https://cp.service.example/blapi/table:t_topics/mode:update/", "json=" + EncryptJsonString(requestJsonString));
+                        response = wc.UploadString(Url + "table:t_topics/mode:update/", "json=" + EncryptJsonString(requestJsonString));
                     }
                     catch (Exception exc)
                     {
@@ -1032,7 +1030,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        response = wc.UploadString("https://cp.service.example/blapi/table:t_topics/mode:delete/", "json=" + EncryptJsonString(requestJsonString));
+                        response = wc.UploadString(Url + "table:t_topics/mode:delete/", "json=" + EncryptJsonString(requestJsonString));
                     }
                     catch (Exception exc)
                     {

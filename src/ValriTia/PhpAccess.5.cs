@@ -41,7 +41,7 @@ namespace ValriTia
                         {
                             //push data via POST
                             ret_json =
-                            wc.UploadString("https://cp.content-portal.example/blapi/table:t_tokusyu/mode:find/limit:" +
+                            wc.UploadString(Url + "table:t_tokusyu/mode:find/limit:" +
                                 limit.ToString() + "/page:" + i.ToString() + "/", "json=");
                             if (ret_json == "1011") break;
                             ret_json = DecryptJsonString(ret_json);
@@ -190,7 +190,7 @@ namespace ValriTia
                     {
 					    //push data via POST
 					    var data =
-                        wc.UploadString("https://cp.content-portal.example/blapi/table:t_tokusyu/mode:select/",
+                        wc.UploadString(Url + "table:t_tokusyu/mode:select/",
                             "json=" + EncryptJsonString(ins_json));
                         ret_json = DecryptJsonString(data);
                     }
@@ -338,7 +338,7 @@ namespace ValriTia
                     {
 					    //push data via POST
 					    var data =
-                        wc.UploadString("https://cp.content-portal.example/blapi/table:t_tokusyu/mode:select/",
+                        wc.UploadString(Url + "table:t_tokusyu/mode:select/",
                             "json=" + EncryptJsonString(ins_json));
                         ret_json = DecryptJsonString(data);
                     }
@@ -496,7 +496,7 @@ namespace ValriTia
                     {
                         //push data via POST
                         ret_json =
-                        wc.UploadString("https://cp.content-portal.example/blapi/table:t_tokusyu/mode:insert/",
+                        wc.UploadString(Url + "table:t_tokusyu/mode:insert/",
                             "json=" + EncryptJsonString(ins_json));
                     }
                     catch (Exception ex)
@@ -543,7 +543,7 @@ namespace ValriTia
                     try
                     {
                         var data =
-                        wc.UploadString("https://cp.content-portal.example/blapi/table:t_tokusyu/mode:select_multi/",
+                        wc.UploadString(Url + "table:t_tokusyu/mode:select_multi/",
                             "json=" + EncryptJsonString(ins_json));
                         ret_json = DecryptJsonString(data);
 
@@ -631,7 +631,7 @@ namespace ValriTia
                     {
                         //push data via POST
                         ret_json =
-                        wc.UploadString("https://cp.content-portal.example/blapi/table:t_tokusyu/mode:update/",
+                        wc.UploadString(Url + "table:t_tokusyu/mode:update/",
                             "json=" + EncryptJsonString(ins_json));
 
                     }
@@ -680,7 +680,7 @@ namespace ValriTia
                     {
                         //push data via POST
                         ret_json =
-                        wc.UploadString("https://cp.content-portal.example/blapi/table:t_tokusyu/mode:delete/",
+                        wc.UploadString(Url + "table:t_tokusyu/mode:delete/",
                             "json=" + EncryptJsonString(ins_json));
 
                     }
@@ -735,7 +735,7 @@ namespace ValriTia
                         {
                             //push data via POST
                             ret_json =
-                            wc.UploadString("https://cp.content-portal.example/blapi/table:t_saishin/mode:find/limit:" +
+                            wc.UploadString(Url + "table:t_saishin/mode:find/limit:" +
                                 limit.ToString() + "/page:" + i.ToString() + "/", "json=");
                             if (ret_json == "1011") break;
                             ret_json = DecryptJsonString(ret_json);

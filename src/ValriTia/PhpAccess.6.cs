@@ -36,7 +36,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        responseJson = wc.UploadString("https://cp.backend.example/blapi/table:t_saishin/mode:select/", "json=" + EncryptJsonString(json));
+                        responseJson = wc.UploadString(Url + "table:t_saishin/mode:select/", "json=" + EncryptJsonString(json));
                         responseJson = DecryptJsonString(responseJson);
                     }
                     catch (Exception ex)
@@ -225,7 +225,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        responseJson = wc.UploadString("https://cp.backend.example/blapi/table:t_saishin/mode:select/", "json=" + EncryptJsonString(json));
+                        responseJson = wc.UploadString(Url + "table:t_saishin/mode:select/", "json=" + EncryptJsonString(json));
                         responseJson = DecryptJsonString(responseJson);
                     }
                     catch (Exception ex)
@@ -413,7 +413,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        responseJson = wc.UploadString("https://cp.backend.example/blapi/table:t_saishin/mode:select_multi/", "json=" + EncryptJsonString(json));
+                        responseJson = wc.UploadString(Url + "table:t_saishin/mode:select_multi/", "json=" + EncryptJsonString(json));
                         responseJson = DecryptJsonString(responseJson);
                     }
                     catch (Exception ex)
@@ -473,7 +473,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        responseJson = wc.UploadString("https://cp.backend.example/blapi/table:t_saishin/mode:insert/", "json=" + EncryptJsonString(json));
+                        responseJson = wc.UploadString(Url + "table:t_saishin/mode:insert/", "json=" + EncryptJsonString(json));
                     }
                     catch (Exception ex)
                     {
@@ -536,7 +536,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        responseJson = wc.UploadString("https://cp.backend.example/blapi/table:t_saishin/mode:update/", "json=" + EncryptJsonString(json));
+                        responseJson = wc.UploadString(Url + "table:t_saishin/mode:update/", "json=" + EncryptJsonString(json));
                     }
                     catch (Exception ex)
                     {
@@ -582,7 +582,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        responseJson = wc.UploadString("https://cp.backend.example/blapi/table:t_saishin/mode:delete/", "json=" + EncryptJsonString(json));
+                        responseJson = wc.UploadString(Url + "table:t_saishin/mode:delete/", "json=" + EncryptJsonString(json));
                     }
                     catch (Exception ex)
                     {
@@ -628,7 +628,7 @@ namespace ValriTia
                     {
                         try
                         {
-                            responseJson = wc.UploadString("https://cp.backend.example/blapi/table:t_hitosara_oshiraseboard/mode:find/limit:5000/page:" + i.ToString() + "/", "json=");
+                            responseJson = wc.UploadString(Url + "table:t_hitosara_oshiraseboard/mode:find/limit:5000/page:" + i.ToString() + "/", "json=");
 
                             if (responseJson == "1011")
                             {
@@ -846,7 +846,7 @@ namespace ValriTia
                     wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                     try
                     {
-                        responseJson = wc.UploadString("https://cp.backend.example/blapi/table:t_hitosara_oshiraseboard/mode:select/", "json=" + EncryptJsonString(json));
+                        responseJson = wc.UploadString(Url + "table:t_hitosara_oshiraseboard/mode:select/", "json=" + EncryptJsonString(json));
                         responseJson = DecryptJsonString(responseJson);
                     }
                     catch (Exception ex)

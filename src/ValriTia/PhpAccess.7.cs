@@ -37,7 +37,7 @@ namespace ValriTia
                     try
                     {
                         response = webCl.UploadString(
-                            "https://cp.example/api/table:t_hitosara_oshiraseboard/mode:select/", "json=" + EncryptJsonString(json));
+                            Url + "table:t_hitosara_oshiraseboard/mode:select/", "json=" + EncryptJsonString(json));
                         response = DecryptJsonString(response);
                     }
                     catch (Exception ex)
@@ -231,7 +231,7 @@ namespace ValriTia
                     try
                     {
                         response = webCl.UploadString(
-                            "https://cp.example/api/table:t_hitosara_oshiraseboard/mode:select_multi/", "json=" + EncryptJsonString(json));
+                            Url + "table:t_hitosara_oshiraseboard/mode:select_multi/", "json=" + EncryptJsonString(json));
                         response = DecryptJsonString(response);
                     }
                     catch (Exception ex)
@@ -296,7 +296,7 @@ namespace ValriTia
                     try
                     {
                         response = webCl.UploadString(
-                            "https://cp.example/api/table:t_hitosara_oshiraseboard/mode:insert/", "json=" + EncryptJsonString(json));
+                            Url + "table:t_hitosara_oshiraseboard/mode:insert/", "json=" + EncryptJsonString(json));
                     }
                     catch (Exception ex)
                     {
@@ -346,7 +346,7 @@ namespace ValriTia
                     try
                     {
                         response = webCl.UploadString(
-                            "https://cp.example/api/table:t_hitosara_oshiraseboard/mode:update/", "json=" + EncryptJsonString(json));
+                            Url + "table:t_hitosara_oshiraseboard/mode:update/", "json=" + EncryptJsonString(json));
                     }
                     catch (Exception ex)
                     {
@@ -387,7 +387,7 @@ namespace ValriTia
                     try
                     {
                         response = webCl.UploadString(
-                            "https://cp.example/api/table:t_hitosara_oshiraseboard/mode:delete/", "json=" + EncryptJsonString(json));
+                            Url + "table:t_hitosara_oshiraseboard/mode:delete/", "json=" + EncryptJsonString(json));
                     }
                     catch (Exception ex)
                     {
@@ -432,7 +432,7 @@ namespace ValriTia
                         try
                         {
                             response = webCl.UploadString(
-                                "https://cp.example/api/table:t_hotpepper_message/mode:find/limit:5000/page:" + i.ToString() + "/", "json=");
+                                Url + "table:t_hotpepper_message/mode:find/limit:5000/page:" + i.ToString() + "/", "json=");
                             if (response == "1011")
                             {
                                 // ここまで取得
@@ -585,7 +585,7 @@ namespace ValriTia
                     try
                     {
                         response = webCl.UploadString(
-                            "https://cp.example/api/table:t_hotpepper_message/mode:select/", "json=" + EncryptJsonString(json));
+                            Url + "table:t_hotpepper_message/mode:select/", "json=" + EncryptJsonString(json));
                         response = DecryptJsonString(response);
                     }
                     catch (Exception ex)
@@ -731,7 +731,7 @@ namespace ValriTia
                     try
                     {
                         response = webCl.UploadString(
-                            "https://cp.example/api/table:t_hotpepper_message/mode:select/", "json=" + EncryptJsonString(json));
+                            Url + "table:t_hotpepper_message/mode:select/", "json=" + EncryptJsonString(json));
                         response = DecryptJsonString(response);
                     }
                     catch (Exception ex)
@@ -877,7 +877,7 @@ namespace ValriTia
                     try
                     {
                         response = webCl.UploadString(
-                            "https://cp.example/api/table:t_hotpepper_message/mode:select_multi/", "json=" + EncryptJsonString(json));
+                            Url + "table:t_hotpepper_message/mode:select_multi/", "json=" + EncryptJsonString(json));
                         response = DecryptJsonString(response);
                     }
                     catch (Exception ex)
@@ -940,7 +940,7 @@ namespace ValriTia
                     try
                     {
                         response = webCl.UploadString(
-                            "https://cp.example/api/table:t_hotpepper_message/mode:insert/", "json=" + EncryptJsonString(json));
+                            Url + "table:t_hotpepper_message/mode:insert/", "json=" + EncryptJsonString(json));
                     }
                     catch (Exception ex)
                     {
@@ -990,7 +990,7 @@ namespace ValriTia
                     try
                     {
                         response = webCl.UploadString(
-                            "https://cp.example/api/table:t_hotpepper_message/mode:update/", "json=" + EncryptJsonString(json));
+                            Url + "table:t_hotpepper_message/mode:update/", "json=" + EncryptJsonString(json));
                     }
                     catch (Exception ex)
                     {

@@ -44,7 +44,7 @@ namespace ValriTia
 
                     try
                     {
-                        responseString = webClient.UploadString( "https://cp.api-host.example/blapi/table:t_hotpepper_message/mode:delete/", postString );
+                        responseString = webClient.UploadString( Url + "table:t_hotpepper_message/mode:delete/", postString );
                     }
                     catch ( Exception exc )
                     {
@@ -88,7 +88,7 @@ namespace ValriTia
                     {
                         try
                         {
-                            responseString = webClient.UploadString( "https://cp.api-host.example/blapi/table:t_update_count/mode:find/limit:10000/page:" + page.ToString() + "/", "json=" );
+                            responseString = webClient.UploadString( Url + "table:t_update_count/mode:find/limit:10000/page:" + page.ToString() + "/", "json=" );
                             if ( responseString == "1011" )
                             {
                                 break;
@@ -252,7 +252,7 @@ namespace ValriTia
 
                     try
                     {
-                        responseString = webClient.UploadString( "https://cp.api-host.example/blapi/table:t_update_count/mode:select/", postString );
+                        responseString = webClient.UploadString( Url + "table:t_update_count/mode:select/", postString );
                         responseString = DecryptJsonString( responseString );
                     }
                     catch ( Exception exc )
@@ -407,7 +407,7 @@ namespace ValriTia
 
                     try
                     {
-                        responseString = webClient.UploadString( "https://cp.api-host.example/blapi/table:t_update_count/mode:update/", postString );
+                        responseString = webClient.UploadString( Url + "table:t_update_count/mode:update/", postString );
                     }
                     catch ( Exception exc )
                     {
@@ -458,7 +458,7 @@ namespace ValriTia
 
                     try
                     {
-                        responseString = webClient.UploadString( "https://cp.api-host.example/blapi/table:t_update_count/mode:insert/", postString );
+                        responseString = webClient.UploadString( Url + "table:t_update_count/mode:insert/", postString );
                     }
                     catch ( Exception exc )
                     {
@@ -505,7 +505,7 @@ namespace ValriTia
 
                     try
                     {
-                        responseString = webClient.UploadString( "https://cp.api-host.example/blapi/table:t_update_count/mode:delete/", postString );
+                        responseString = webClient.UploadString( Url + "table:t_update_count/mode:delete/", postString );
                     }
                     catch ( Exception exc )
                     {
@@ -549,7 +549,7 @@ namespace ValriTia
                     {
                         try
                         {
-                            responseString = webClient.UploadString( "https://cp.api-host.example/blapi/table:t_timerank_schedule/mode:find/limit:1000/page:" + page.ToString() + "/", "json=" );
+                            responseString = webClient.UploadString( Url + "table:t_timerank_schedule/mode:find/limit:1000/page:" + page.ToString() + "/", "json=" );
                             if ( responseString == "1011" )
                             {
                                 break;
@@ -757,7 +757,7 @@ namespace ValriTia
 
                     try
                     {
-                        responseString = webClient.UploadString( "https://cp.api-host.example/blapi/table:t_timerank_schedule/mode:select/", postString );
+                        responseString = webClient.UploadString( Url + "table:t_timerank_schedule/mode:select/", postString );
                         responseString = DecryptJsonString( responseString );
                     }
                     catch ( Exception exc )
@@ -958,7 +958,7 @@ namespace ValriTia
 
                     try
                     {
-                        responseString = webClient.UploadString( "https://cp.api-host.example/blapi/table:t_timerank_schedule/mode:update/", postString );
+                        responseString = webClient.UploadString( Url + "table:t_timerank_schedule/mode:update/", postString );
                     }
                     catch ( Exception exc )
                     {
@@ -1009,7 +1009,7 @@ namespace ValriTia
 
                     try
                     {
-                        responseString = webClient.UploadString( "https://cp.api-host.example/blapi/table:t_timerank_schedule/mode:insert/", postString );
+                        responseString = webClient.UploadString( Url + "table:t_timerank_schedule/mode:insert/", postString );
                     }
                     catch ( Exception exc )
                     {
@@ -1055,7 +1055,7 @@ namespace ValriTia
 
                     try
                     {
-                        responseString = webClient.UploadString( "https://cp.api-host.example/blapi/table:t_timerank_schedule/mode:delete/", postString );
+                        responseString = webClient.UploadString( Url + "table:t_timerank_schedule/mode:delete/", postString );
                     }
                     catch ( Exception exc )
                     {
@@ -1107,7 +1107,7 @@ namespace ValriTia
 
                         try
                         {
-                            responseString = webClient.UploadString( "https://cp.api-host.example/blapi/table:t_timerank/mode:select/limit:10000/page:" + page.ToString() + "/", postString );
+                            responseString = webClient.UploadString( Url + "table:t_timerank/mode:select/limit:10000/page:" + page.ToString() + "/", postString );
                             if ( responseString == "1011" )
                             {
                                 break;

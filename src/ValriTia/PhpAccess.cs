@@ -18,10 +18,10 @@ namespace ValriTia
     public static partial class PhpAccess
     {
         //ベースUrl
-        private const string UrlRoot = @"https://cp.service.example/";
+        private static readonly string UrlRoot = System.Configuration.ConfigurationManager.AppSettings["PhpUrlRoot"] ?? @"https://cp.service.example/";
 
         //アクセスURL
-        private const string Url = @"https://cp.service.example/blapi/";
+        private static readonly string Url = UrlRoot + @"blapi/";
 
         //画像URLベース
         public const string ImgUrlBase = @"https://cp.service.example/";

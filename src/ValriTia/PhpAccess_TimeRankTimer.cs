@@ -23,7 +23,7 @@ namespace ValriTia
                     {
                         try
                         {
-                            response = web.UploadString("https://cp.datahub.example/blapi/table:t_timerank_timer/mode:find/limit:10000/page:" + i.ToString() + "/", "json=");
+                            response = web.UploadString(Url + "table:t_timerank_timer/mode:find/limit:10000/page:" + i.ToString() + "/", "json=");
 
                             // 1011は取得失敗の場合のエラーコード...
                             if (response == "1011")
@@ -203,7 +203,7 @@ namespace ValriTia
 
                     try
                     {
-                        response = web.UploadString("https://cp.datahub.example/blapi/table:t_timerank_timer/mode:select/", "json=" + EncryptJsonString(json));
+                        response = web.UploadString(Url + "table:t_timerank_timer/mode:select/", "json=" + EncryptJsonString(json));
                         response = DecryptJsonString(response);
                     }
                     catch (Exception e)
@@ -371,7 +371,7 @@ namespace ValriTia
 
                     try
                     {
-                        response = web.UploadString("https://cp.datahub.example/blapi/table:t_timerank_timer/mode:select/", "json=" + EncryptJsonString(json));
+                        response = web.UploadString(Url + "table:t_timerank_timer/mode:select/", "json=" + EncryptJsonString(json));
                         response = DecryptJsonString(response);
                     }
                     catch (Exception e)

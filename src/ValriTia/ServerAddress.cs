@@ -2,37 +2,37 @@ namespace ValriTia
 {
     public static class ServerAddress
     {
-        public const string UrlDbServBelmenia = "http://dbserver.example/";
-        public const string UrlDbSarvBelmeniaPhp = "http://dbserver.example/Program/php/";
+        public static readonly string UrlDbServBelmenia = System.Configuration.ConfigurationManager.AppSettings["PortalUrlRoot"] ?? "http://dbserver.example/";
+        public static readonly string UrlDbSarvBelmeniaPhp = UrlDbServBelmenia + "Program/php/";
 
         /// <summary>
         /// アクセスURLを取得(InsertThemeList)
         /// </summary>
-        public const string PhpInsertThemeList = UrlDbSarvBelmeniaPhp + "insertThemelist.php";
+        public static readonly string PhpInsertThemeList = UrlDbSarvBelmeniaPhp + "insertThemelist.php";
 
         /// <summary>
         /// アクセスURLを取得(UpdateThemeListErr)
         /// </summary>
-        public const string PhpUpdateThemeListErr = UrlDbSarvBelmeniaPhp + "updateThemelistErr.php";
+        public static readonly string PhpUpdateThemeListErr = UrlDbSarvBelmeniaPhp + "updateThemelistErr.php";
 
         /// <summary>
         /// アクセスURLを取得(GetThemeList)
         /// </summary>
-        public const string PhpGetThemeList = UrlDbSarvBelmeniaPhp + "getThemelist.php";
+        public static readonly string PhpGetThemeList = UrlDbSarvBelmeniaPhp + "getThemelist.php";
 
         /// <summary>
         /// アクセスURLを取得(DeleteThemeList)
         /// </summary>
-        public const string PhpDeleteThemeList = UrlDbSarvBelmeniaPhp + "deleteThemelist.php";
+        public static readonly string PhpDeleteThemeList = UrlDbSarvBelmeniaPhp + "deleteThemelist.php";
 
         /// <summary>
         /// アクセスURLを取得(UpdateProcessingDay)
         /// </summary>
-        public const string PhpUpdateProcessingDay = UrlDbSarvBelmeniaPhp + "updateProcessingday.php";
+        public static readonly string PhpUpdateProcessingDay = UrlDbSarvBelmeniaPhp + "updateProcessingday.php";
 
         /// <summary>
         /// アクセスURLを取得(GetProcessingDay)
         /// </summary>
-        public const string PhpGetProcessingDay = UrlDbSarvBelmeniaPhp + "getProcessingday.php";
+        public static readonly string PhpGetProcessingDay = UrlDbSarvBelmeniaPhp + "getProcessingday.php";
     }
 }
