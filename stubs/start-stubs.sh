@@ -1,0 +1,13 @@
+#!/bin/bash
+# Builds the solution and starts the stand-ins on 127.0.0.1 in the background (each only if its
+# port is not answering yet): the FTP server (ftpserver.py, port 21, files under $FTP_ROOT).
+set -e
+cd "$(dirname "$0")/.."
+FTP_ROOT=${FTP_ROOT:-/tmp/trg-ftproot}
+mkdir -p "$FTP_ROOT"
+dotnet build -v q -nologo TimeRankGetter.sln > /tmp/trg-build.log 2>&1 || { cat /tmp/trg-build.log; exit 1; }
+free() { ! (exec 3<>/dev/tcp/127.0.0.1/$1) 2>/dev/null; }
+if free 21; then
+  nohup /usr/bin/python3 stubs/ftpserver.py "$FTP_ROOT" 21 > /tmp/trg-ftp.log 2>&1 &
+fi
+for i in $(seq 50); do free 21 || break; sleep 0.2; done
