@@ -1,6 +1,7 @@
 #!/bin/bash
 # Builds the solution and starts the stand-ins on 127.0.0.1 in the background (each only if its
-# port is not answering yet): the FTP server (ftpserver.py, port 21, files under $FTP_ROOT).
+# port is not answering yet): the FTP server (ftpserver.py, port 21, files under $FTP_ROOT) and the
+# listing site's pages (stubs/pages, port 8082, Python's http.server).
 set -e
 cd "$(dirname "$0")/.."
 FTP_ROOT=${FTP_ROOT:-/tmp/trg-ftproot}
@@ -10,4 +11,9 @@ free() { ! (exec 3<>/dev/tcp/127.0.0.1/$1) 2>/dev/null; }
 if free 21; then
   nohup /usr/bin/python3 stubs/ftpserver.py "$FTP_ROOT" 21 > /tmp/trg-ftp.log 2>&1 &
 fi
-for i in $(seq 50); do free 21 || break; sleep 0.2; done
+if free 8082; then
+  nohup /usr/bin/python3 -m http.server 8082 --bind 127.0.0.1 --directory stubs/pages > /tmp/trg-pages.log 2>&1 &
+fi
+for port in 21 8082; do
+  for i in $(seq 50); do free $port || break; sleep 0.2; done
+done
