@@ -230,7 +230,7 @@ namespace ValriTia
                                 if (total <= totalRecruitLowest)
                                 {
                                     totalRecruitLowest = total;
-                                    subLowestBeginEnd = subLowestBegin + s;
+                                    subLowestBeginEnd = s;
                                 }
                             }
 
