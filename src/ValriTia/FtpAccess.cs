@@ -159,7 +159,10 @@ namespace ValriTia
             bool res = true;
             try
             {
-                client.DownloadFile(prmLocalPath, prmRemotePath);
+                if (client.DownloadFile(prmLocalPath, prmRemotePath) == FtpStatus.Failed)
+                {
+                    throw new FileNotFoundException(prmRemotePath);
+                }
             }
             catch (Exception ex)
             {
