@@ -1526,7 +1526,7 @@ namespace TimeRankGetter
 
                 using (FtpAccess ftp = new FtpAccess())
                 {
-                    ftp.DownloadFileFromFtp(localPath, path);
+                    isSuccess = ftp.DownloadFileFromFtp(localPath, path);
                 }
             }
             catch (Exception ex)
@@ -1563,6 +1563,8 @@ namespace TimeRankGetter
                             {
                                 //新しいバージョンの実行ファイルを起動
                                 Log.Output(Log.LogKindInfo, "アプリケーション再起動", "", false);
+                                while (Log.LogQueue.Count > 0) Thread.Sleep(100); //ログ書込みスレッドが書き終えるまで待つ
+                                Thread.Sleep(1000);
                                 workStatus = StatusClosing;
                                 Process.Start(Define.ApplicationFileName, "/up " + Process.GetCurrentProcess().Id.ToString());
                                 Application.Exit();
