@@ -1563,8 +1563,7 @@ namespace TimeRankGetter
                             {
                                 //新しいバージョンの実行ファイルを起動
                                 Log.Output(Log.LogKindInfo, "アプリケーション再起動", "", false);
-                                while (Log.LogQueue.Count > 0) Thread.Sleep(100); //ログ書込みスレッドが書き終えるまで待つ
-                                Thread.Sleep(1000);
+                                Thread.Sleep(2000); //ログ書込みスレッドが書き終えるまで待つ
                                 workStatus = StatusClosing;
                                 Process.Start(Define.ApplicationFileName, "/up " + Process.GetCurrentProcess().Id.ToString());
                                 Application.Exit();
