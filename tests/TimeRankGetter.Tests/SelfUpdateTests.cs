@@ -8,6 +8,7 @@ using Xunit;
 
 namespace TimeRankGetter.Tests
 {
+    [Collection("Program")]
     public class SelfUpdateTests
     {
         [Fact]
