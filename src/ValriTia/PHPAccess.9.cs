@@ -664,7 +664,6 @@ namespace ValriTia
                                 else
                                 {
                                     rResult.Add(rRecord);
-                                    break;
                                 }
                             }
                         }
