@@ -415,6 +415,11 @@ namespace TimeRankGetter
                         dateDt.Rows.Add(dateTimesValue.ToShortDateString(), dateTimesValue);
                     }
 
+                    if (dateDt.Rows.Count > 0)
+                    {
+                        CmbDate.SelectedIndex = 0;
+                    }
+
                     Application.DoEvents();
                 }
 
