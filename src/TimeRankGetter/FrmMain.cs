@@ -171,7 +171,8 @@ namespace TimeRankGetter
                     customerList = PhpAccess.FindCustomerMaster();
 
                     //店舗一覧取得
-                    shopList = PhpAccess.SelectShopMaster(ServerId);
+                    int.TryParse(ServerId, out int serverId);
+                    shopList = PhpAccess.SelectShopMaster(serverId);
 
                     //都道府県Id、名辞書を作成
                     prefDic.Clear();
