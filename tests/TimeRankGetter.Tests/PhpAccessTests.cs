@@ -14,7 +14,8 @@ namespace TimeRankGetter.Tests
     /// </summary>
     public class PhpAccessTests : IClassFixture<PhpApiStubFixture>
     {
-        private static int seed;
+        // New for each run, so that a stand-in left running keeps no rows that a test would meet again.
+        private static int seed = new Random().Next(1, 20000) * 1000;
 
         // An entity with a distinct value in every property (ids far from the data file's).
         private static T Fill<T>() where T : new()
