@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using ValriTia;
 using Xunit;
 
@@ -24,7 +23,6 @@ namespace TimeRankGetter.Tests
             string savedDir = Environment.CurrentDirectory;
             string savedSchedule = Define.UpScheduleSavePath;
             FrmMain form = new FrmMain { ServerId = "5" };
-            MethodInfo versionUp = typeof(FrmMain).GetMethod("VersionUp", BindingFlags.NonPublic | BindingFlags.Instance);
             string running = FileVersionInfo.GetVersionInfo(typeof(FrmMain).Assembly.Location).FileVersion;
             try
             {
@@ -33,11 +31,11 @@ namespace TimeRankGetter.Tests
                 File.WriteAllText(Define.ApplicationFileName, "running exe");
 
                 UpScheduleFileAccess.SetUpScheduleToXml(new UpSchedule { Version = running, ExecutionDate = new DateTime(2020, 1, 1) }, Define.UpScheduleSavePath);
-                versionUp.Invoke(form, new object[] { DateTime.Now });
+                TestEnv.Call(form, "VersionUp", DateTime.Now);
                 Assert.DoesNotContain(Log.LogQueue.ToArray().Cast<LogData>(), l => l.Detail != null && l.Detail.Contains(exeFtpPath));
 
                 UpScheduleFileAccess.SetUpScheduleToXml(new UpSchedule { Version = running + ".9", ExecutionDate = new DateTime(2020, 1, 1) }, Define.UpScheduleSavePath);
-                versionUp.Invoke(form, new object[] { DateTime.Now });
+                TestEnv.Call(form, "VersionUp", DateTime.Now);
                 Assert.Contains(Log.LogQueue.ToArray().Cast<LogData>(), l => l.Title == "FTPダウンロードエラー" && l.Detail.Contains(exeFtpPath));
                 Assert.DoesNotContain(Log.LogQueue.ToArray().Cast<LogData>(), l => l.Title == "アプリケーション再起動");
 
