@@ -1,5 +1,7 @@
-// Stand-in for the maker's PHP table API (and its portal pages) on this machine. It answers as
-// /work/shared/PHP-API.md tells, from the rows of one data file; writes stay in memory.
+// Stand-in for the maker's PHP table API (and its portal pages) on this machine, from the rows of one
+// data file; writes stay in memory. It answers POST table:X/mode:Y/ (with limit:N/page:P/) under Basic
+// auth, replies encrypted with CryptString, `0` for a write, `1011` past the last page, and the four
+// portal pages in plain text (README, "Stand-ins").
 // Usage: mono PhpApiStub.exe <data file> [prefix, default http://127.0.0.1:8081/]
 using System;
 using System.Collections.Generic;
