@@ -205,6 +205,7 @@ namespace ValriTia
 				}
 				if (!IsGet)
 				{
+					IsOK = false;
 					break;
 				}
 				if (resJson != string.Empty)

@@ -846,6 +846,9 @@ namespace ValriTia
 
             for(int rPage = 1; rPage <= 25; rPage++)
             {
+                // 取得できたか
+                bool rGet = false;
+
                 // リトライカウント(5回まで)
                 for (int rCounter = 0; rCounter < 5; rCounter++)
                 {
@@ -856,10 +859,12 @@ namespace ValriTia
                             rResponse = rWebClient.UploadString(Url + "table:t_pageview/mode:find/limit:10000/page:" + rPage.ToString() + "/", "json=");
                             if (rResponse == "1011")
                             {
+                                rGet = true;
                                 break;
                             }
 
                             rResponse = DecryptJsonString(rResponse);
+                            rGet = true;
                             break;
                         }
                         catch (System.Exception rex)
@@ -868,6 +873,13 @@ namespace ValriTia
                             continue;
                         }
                     }
+                }
+
+                // 5回とも失敗した場合は中断
+                if (!rGet)
+                {
+                    rSuccess = false;
+                    break;
                 }
 
                 if (rResponse != "")

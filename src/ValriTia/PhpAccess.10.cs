@@ -877,6 +877,9 @@ namespace ValriTia
             //limit:5000で最大500ページ
             for (int pageCnt = 1; pageCnt <= 500; pageCnt++)
             {
+                //取得できたか
+                bool getFlg = false;
+
                 //5回リトライ
                 for (int i = 0; i < 5; i++)
                 {
@@ -888,6 +891,7 @@ namespace ValriTia
                                 "json=");
                             if (body == "1011")
                             {
+                                getFlg = true;
                                 break;
                             }
                             else
@@ -899,6 +903,13 @@ namespace ValriTia
                             continue;
                         }
                     }
+                    getFlg = true;
+                    break;
+                }
+                //5回とも失敗した場合は中断
+                if (!getFlg)
+                {
+                    sucFlg = false;
                     break;
                 }
                 if (body != "")

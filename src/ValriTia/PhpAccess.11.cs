@@ -714,6 +714,9 @@ namespace ValriTia
 
             for (int pageLoop = 1;pageLoop <= 500; pageLoop++)
             {
+                //取得できたか
+                bool received = false;
+
                 for (int i = 0; i < 5; i++)
                 {
                     using (WebClient wc = GetWebClient())
@@ -724,11 +727,13 @@ namespace ValriTia
                             if (response == "1011")
                             {
                                 //ページオーバー
+                                received = true;
                                 break;
                             }
                             else
                             {
                                 response = DecryptJsonString(response);
+                                received = true;
                                 break;
                             }
                         }
@@ -739,6 +744,13 @@ namespace ValriTia
                         }
                     }
 
+                }
+
+                //5回とも失敗した場合は中断
+                if (!received)
+                {
+                    success = false;
+                    break;
                 }
 
                 if (response != "")

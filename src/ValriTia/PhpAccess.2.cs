@@ -31,6 +31,9 @@ namespace ValriTia
 
             for (int pageNum = 1; pageNum <= 10; pageNum++)
             {
+                // 取得できたか
+                bool got = false;
+
                 // 最大リトライ回数：5回
                 for (int retryCount = 0; retryCount < 5; retryCount++)
                 {
@@ -43,12 +46,14 @@ namespace ValriTia
                         if (postResult == "1011")
                         {
                             // データ無し
+                            got = true;
                             break;
                         }
 
                         // 復号化
                         postResult = DecryptJsonString(postResult);
 
+                        got = true;
                         break;
                     }
                     catch (Exception ex)
@@ -64,6 +69,13 @@ namespace ValriTia
                         }
                     }
                 }   // リトライ回数FOR        
+
+                // 5回とも失敗した場合は中断
+                if (!got)
+                {
+                    result = false;
+                    break;
+                }
 
                 if (postResult != "")
                 {

@@ -431,6 +431,8 @@ namespace ValriTia
             List<TopicsEntity> list = new List<TopicsEntity>();
             for (int loopPage = 1; loopPage <= 25; loopPage++)
             {
+                // 取得できたか
+                bool isGet = false;
                 for (int loopCount = 0; loopCount < 5; loopCount++)
                 {
                     // POST
@@ -441,9 +443,11 @@ namespace ValriTia
                             response = wc.UploadString(Url + "table:t_topics/mode:find/limit:10000/page:" + loopPage.ToString() + "/", "json=");
                             if (response == "1011")
                             {
+                                isGet = true;
                                 break;
                             }
                             response = DecryptJsonString(response);
+                            isGet = true;
                             break;
                         }
                         catch (Exception exc)
@@ -452,6 +456,13 @@ namespace ValriTia
                             continue;
                         }
                     }
+                }
+
+                // 5回とも失敗した場合は中断
+                if (!isGet)
+                {
+                    isSuccess = false;
+                    break;
                 }
 
                 if (response != "")

@@ -33,6 +33,7 @@ namespace ValriTia
 
             for (int i = 1; i <= loop_max; i++)
             {
+                var is_get = false; //取得できたか
                 for (int j = 0; j < 5; j++)
                 {
                     using (var wc = GetWebClient())
@@ -43,8 +44,13 @@ namespace ValriTia
                             ret_json =
                             wc.UploadString(Url + "table:t_tokusyu/mode:find/limit:" +
                                 limit.ToString() + "/page:" + i.ToString() + "/", "json=");
-                            if (ret_json == "1011") break;
+                            if (ret_json == "1011")
+                            {
+                                is_get = true;
+                                break;
+                            }
                             ret_json = DecryptJsonString(ret_json);
+                            is_get = true;
                             break;
 
                         }
@@ -53,6 +59,13 @@ namespace ValriTia
                             ret_json = ex.ToString();
                         }
                     }
+                }
+
+                //5回とも失敗した場合は中断
+                if (!is_get)
+                {
+                    isSuccess = false;
+                    break;
                 }
 
                 //受取ったデータ処理
@@ -727,6 +740,7 @@ namespace ValriTia
 
             for (int i = 1; i <= loop_max; i++)
             {
+                var is_get = false; //取得できたか
                 for (int j = 0; j < 5; j++)
                 {
                     using (var wc = GetWebClient())
@@ -737,8 +751,13 @@ namespace ValriTia
                             ret_json =
                             wc.UploadString(Url + "table:t_saishin/mode:find/limit:" +
                                 limit.ToString() + "/page:" + i.ToString() + "/", "json=");
-                            if (ret_json == "1011") break;
+                            if (ret_json == "1011")
+                            {
+                                is_get = true;
+                                break;
+                            }
                             ret_json = DecryptJsonString(ret_json);
+                            is_get = true;
                             break;
 
                         }
@@ -747,6 +766,13 @@ namespace ValriTia
                             ret_json = ex.ToString();
                         }
                     }
+                }
+
+                //5回とも失敗した場合は中断
+                if (!is_get)
+                {
+                    isSuccess = false;
+                    break;
                 }
 
                 //受取ったデータ処理

@@ -622,6 +622,7 @@ namespace ValriTia
 
             for (int i = 1; i <= 50; i++)
             {
+                var isGet = false;  //取得できたか
                 for (int j = 0; j < 5; j++)
                 {
                     using (var wc = PhpAccess.GetWebClient())
@@ -632,10 +633,12 @@ namespace ValriTia
 
                             if (responseJson == "1011")
                             {
+                                isGet = true;
                                 break;
                             }
 
                             responseJson = DecryptJsonString(responseJson);
+                            isGet = true;
                             break;
                         }
                         catch (Exception ex)
@@ -651,6 +654,13 @@ namespace ValriTia
                             }
                         }
                     }
+                }
+
+                //5回とも失敗した場合は中断
+                if (!isGet)
+                {
+                    isSuccess = false;
+                    break;
                 }
 
                 #region リストお知らせ取得成功

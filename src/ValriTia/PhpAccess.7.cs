@@ -424,6 +424,8 @@ namespace ValriTia
             // 5000件取得単位で取得していく
             for (int i = 1; i <= maxPage; i++)
             {
+                // 取得できたか
+                bool isGet = false;
                 // 取得単位ごとに5回はリトライする
                 for (int j = 0; j < 5; j++)
                 {
@@ -436,9 +438,11 @@ namespace ValriTia
                             if (response == "1011")
                             {
                                 // ここまで取得
+                                isGet = true;
                                 break;
                             }
                             response = DecryptJsonString(response);
+                            isGet = true;
                             break;
                         }
                         catch (Exception ex)
@@ -447,6 +451,12 @@ namespace ValriTia
                             continue;
                         }
                     }
+                }
+                // 5回とも失敗した場合は中断
+                if (!isGet)
+                {
+                    isSuccess = false;
+                    break;
                 }
                 if (response != "")
                 {

@@ -82,6 +82,8 @@ namespace ValriTia
 
             for ( int page = 1; page <= 5; page++ )
             {
+                // 取得できたか
+                bool getFlg = false;
                 for ( int tryCount = 0; tryCount < 5; tryCount++ )
                 {
                     using (WebClient webClient = GetWebClient() )
@@ -91,9 +93,11 @@ namespace ValriTia
                             responseString = webClient.UploadString( Url + "table:t_update_count/mode:find/limit:10000/page:" + page.ToString() + "/", "json=" );
                             if ( responseString == "1011" )
                             {
+                                getFlg = true;
                                 break;
                             }
                             responseString = DecryptJsonString( responseString );
+                            getFlg = true;
                             break;
                         }
                         catch ( Exception exc )
@@ -102,6 +106,13 @@ namespace ValriTia
                             continue;
                         }
                     }
+                }
+
+                // 5回とも失敗した場合は中断
+                if ( !getFlg )
+                {
+                    tranFlg = false;
+                    break;
                 }
 
                 if ( responseString == "" )
@@ -543,6 +554,8 @@ namespace ValriTia
 
             for ( int page = 1; page <= 50; page++ )
             {
+                // 取得できたか
+                bool getFlg = false;
                 for ( int tryCount = 0; tryCount < 5; tryCount++ )
                 {
                     using (WebClient webClient = GetWebClient() )
@@ -552,9 +565,11 @@ namespace ValriTia
                             responseString = webClient.UploadString( Url + "table:t_timerank_schedule/mode:find/limit:1000/page:" + page.ToString() + "/", "json=" );
                             if ( responseString == "1011" )
                             {
+                                getFlg = true;
                                 break;
                             }
                             responseString = DecryptJsonString( responseString );
+                            getFlg = true;
                             break;
                         }
                         catch ( Exception exc )
@@ -563,6 +578,13 @@ namespace ValriTia
                             continue;
                         }
                     }
+                }
+
+                // 5回とも失敗した場合は中断
+                if ( !getFlg )
+                {
+                    tranFlg = false;
+                    break;
                 }
 
                 if ( responseString == "" )
@@ -1092,6 +1114,8 @@ namespace ValriTia
             List<TimeRankEntity> entityList = new List<TimeRankEntity>();
             for ( int page = 1; page <= 50; page++ )
             {
+                // 取得できたか
+                bool getFlg = false;
                 for ( int tryCount = 0; tryCount < 5; tryCount++ )
                 {
                     jsonString = "[";
@@ -1110,9 +1134,11 @@ namespace ValriTia
                             responseString = webClient.UploadString( Url + "table:t_timerank/mode:select/limit:10000/page:" + page.ToString() + "/", postString );
                             if ( responseString == "1011" )
                             {
+                                getFlg = true;
                                 break;
                             }
                             responseString = DecryptJsonString( responseString );
+                            getFlg = true;
                             break;
                         }
                         catch ( Exception exc )
@@ -1121,6 +1147,13 @@ namespace ValriTia
                             continue;
                         }
                     }
+                }
+
+                // 5回とも失敗した場合は中断
+                if ( !getFlg )
+                {
+                    tranFlg = false;
+                    break;
                 }
                 if ( responseString != "" )
                 {

@@ -66,6 +66,9 @@ namespace ValriTia
             //ページ数でループ
             for (int page = 1; page <= 10; page++)
             {
+                //取得できたか
+                bool isGet = false;
+
                 //5回試行
                 for (int retryCount = 0; retryCount < 5; retryCount++)
                 {
@@ -77,12 +80,14 @@ namespace ValriTia
 
                             if (response == "1011")   //該当データなし
                             {
+                                isGet = true;
                                 break;
                             }
 
                             //データ復号化
                             response = DecryptJsonString(response);
 
+                            isGet = true;
                             break;
                         }
                         catch (Exception e)
@@ -91,6 +96,13 @@ namespace ValriTia
                             continue;
                         }
                     }
+                }
+
+                //5回とも失敗した場合は中断
+                if (!isGet)
+                {
+                    isSuccess = false;
+                    break;
                 }
 
                 //レスポンスがある場合
@@ -1009,6 +1021,9 @@ namespace ValriTia
             //ページ数でループ
             for (int page = 1; page <= 10; page++)
             {
+                //取得できたか
+                bool isGet = false;
+
                 //5回試行
                 for (int retryCount = 0; retryCount < 5; retryCount++)
                 {
@@ -1020,12 +1035,14 @@ namespace ValriTia
 
                             if (response == "1011")   //該当データなし
                             {
+                                isGet = true;
                                 break;
                             }
 
                             //データ復号化
                             response = DecryptJsonString(response);
 
+                            isGet = true;
                             break;
                         }
                         catch (Exception e)
@@ -1034,6 +1051,13 @@ namespace ValriTia
                             continue;
                         }
                     }
+                }
+
+                //5回とも失敗した場合は中断
+                if (!isGet)
+                {
+                    isSuccess = false;
+                    break;
                 }
 
                 //レスポンスがある場合

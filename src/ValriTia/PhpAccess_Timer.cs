@@ -17,6 +17,7 @@ namespace ValriTia
 
             for (var i = 1; i <= 300; i++)
             {
+                var received = false;  // 取得できたか.
                 for (var count = 0; count < 5; count++)
                 {
                     using (var web = GetWebClient())
@@ -28,10 +29,12 @@ namespace ValriTia
                             // 1011は取得失敗の場合のエラーコード...
                             if (response == "1011")
                             {
+                                received = true;
                                 break;  // このエラーのときはリトライしない.
                             }
 
                             response = DecryptJsonString(response);
+                            received = true;
                             break;
                         }
                         catch (Exception e)
@@ -39,6 +42,13 @@ namespace ValriTia
                             response = e.ToString();
                         }
                     }
+                }
+
+                // 5回とも失敗したときは中断.
+                if (!received)
+                {
+                    success = false;
+                    break;
                 }
 
                 if (response != string.Empty)

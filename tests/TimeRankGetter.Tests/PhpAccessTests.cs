@@ -1,7 +1,10 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using Newtonsoft.Json;
 using ValriTia;
@@ -282,6 +285,50 @@ namespace TimeRankGetter.Tests
 
             Assert.Equal(before + 1001, PhpAccess.FindCustomerMaster().Count);
             PhpAccess.DeleteCustomerMaster(customer.BelmeniaID);
+        }
+
+        [Fact]
+        public void PagedReadsLogAFailureWhenEveryTryFails()
+        {
+            // PhpUrlRoot at a closed port, in an AppDomain of its own so that the other tests keep the stand-in
+            string config = Path.GetTempFileName();
+            File.WriteAllText(config, "<configuration><appSettings><add key=\"PhpUrlRoot\" value=\"http://127.0.0.1:1/\" /></appSettings></configuration>");
+            AppDomain domain = AppDomain.CreateDomain("closed-port", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+            try
+            {
+                domain.DoCallBack(ReadEveryPagedTable);
+                Assert.Equal(new[] { "FindCustomerMaster 0", "FindUsedCustomerMaster 0", "FindShopMaster 0", "FindPageView 0", "FindLogTable 0",
+                    "FindErrorTable 0", "FindTopics 0", "FindTokusyu 0", "FindSaishin 0", "FindHitosaraOshiraseboard 0", "FindHotpepperMessage 0",
+                    "FindUpdateCount 0", "FindTimeRankSchedule 0", "SelectTimeRank 0", "FindTimeRankTimer 0", "FindTimer 0" }, (string[])domain.GetData("reads"));
+                Assert.Equal(16, (int)domain.GetData("failures"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                File.Delete(config);
+            }
+        }
+
+        private static void ReadEveryPagedTable()
+        {
+            RuntimeHelpers.RunClassConstructor(typeof(PhpAccess).TypeHandle);
+            var reads = new Func<ICollection>[] { PhpAccess.FindCustomerMaster, PhpAccess.FindUsedCustomerMaster, PhpAccess.FindShopMaster,
+                PhpAccess.FindPageView, PhpAccess.FindLogTable, PhpAccess.FindErrorTable, PhpAccess.FindTopics, PhpAccess.FindTokusyu,
+                PhpAccess.FindSaishin, PhpAccess.FindHitosaraOshiraseboard, PhpAccess.FindHotpepperMessage, PhpAccess.FindUpdateCount,
+                PhpAccess.FindTimeRankSchedule, () => PhpAccess.SelectTimeRank(1), PhpAccess.FindTimeRankTimer, PhpAccess.FindTimer };
+            AppDomain.CurrentDomain.SetData("reads", reads.Select(read =>
+            {
+                string name = read.Method.Name.StartsWith("<") ? "SelectTimeRank" : read.Method.Name;
+                try
+                {
+                    return name + " " + read().Count;
+                }
+                catch (Exception e)
+                {
+                    return name + " " + e.GetType().Name;
+                }
+            }).ToArray());
+            AppDomain.CurrentDomain.SetData("failures", Log.LogQueue.ToArray().Count(l => ((LogData)l).Title.EndsWith("取得失敗")));
         }
 
         [Fact]
