@@ -399,7 +399,10 @@ namespace ValriTia
                                     }
                                 }
                             }
-                            baseDic[minKey]++;
+                            //0本に丸められた時刻は1本目として追加
+                            int minCount;
+                            baseDic.TryGetValue(minKey, out minCount);
+                            baseDic[minKey] = minCount + 1;
                             exceptTimeList.Add(minKey);
                         }
 
@@ -495,7 +498,7 @@ namespace ValriTia
                                         subLowestBegin = rg;
                                     }
 
-                                    possibleTimer = (possibleList[0].Substring(0, 2) + ":" + (subLowestBegin + (lastDiff / 2)).ToString());
+                                    possibleTimer = (possibleList[0].Substring(0, 2) + ":" + (subLowestBegin + (lastDiff / 2)).ToString("00"));
 
                                     if (resultTimerList.Contains(possibleTimer))
                                     {
@@ -516,7 +519,7 @@ namespace ValriTia
                                             lastDiff = diff;
                                             subLowestBegin = rg;
 
-                                            possibleTimer = (possibleList[0].Substring(0, 2) + ":" + (subLowestBegin + (lastDiff / 2)).ToString());
+                                            possibleTimer = (possibleList[0].Substring(0, 2) + ":" + (subLowestBegin + (lastDiff / 2)).ToString("00"));
                                         }
 
                                     }

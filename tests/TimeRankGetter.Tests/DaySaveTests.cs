@@ -100,6 +100,15 @@ namespace TimeRankGetter.Tests
             Assert.Equal(24, filled.Count);
             Assert.Equal("20:45", filled[2]);
             Assert.StartsWith("08:", filled[3]);
+            // a minute under ten keeps its leading zero
+            Assert.Contains("20:09", TimeRankCalc.GetPageViewTimerList(shopId, new List<string> { "20:00", "20:18", "20:24", "20:36", "20:48" }));
+
+            // none yet, and the hours rounded to no timer take the ones left over
+            long manyHoursShop = ++nextId;
+            PageViews(manyHoursShop, hour => hour == 20 ? 100 : 1);
+            List<string> padded = TimeRankCalc.GetPageViewTimerList(manyHoursShop, new List<string>());
+            Assert.Equal(24, padded.Distinct().Count());
+            Assert.Equal(new[] { "21:00", "22:00", "23:00" }, padded.Where(t => !t.StartsWith("20:")).OrderBy(t => t));
         }
 
         [Fact]
