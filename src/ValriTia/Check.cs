@@ -191,41 +191,57 @@ namespace ValriTia
             prmTextB = prmTextB.Replace(" ", "").Replace("　", "").Trim();
 
             int intIndex = 0;
+            int intFound = 0;
 
             if (prmTextA != "" && prmTextB != "")
             {
-                intIndex = prmTextA.IndexOf(prmTextB);
-                if (intIndex >= 0)
+                intFound = prmTextA.IndexOf(prmTextB);
+                if (intFound >= 0)
                 {
+                    intIndex = intFound;
                     retMatch = prmTextA.Substring(intIndex, prmTextB.Length);
                 }
 
-                intIndex = Strings.StrConv(prmTextA, VbStrConv.Katakana).IndexOf(Strings.StrConv(prmTextB, VbStrConv.Katakana));
-                if (intIndex >= 0)
+                intFound = Strings.StrConv(prmTextA, VbStrConv.Katakana).IndexOf(Strings.StrConv(prmTextB, VbStrConv.Katakana));
+                if (intFound >= 0)
                 {
+                    intIndex = intFound;
                     retMatch = prmTextA.Substring(intIndex, prmTextB.Length);
                 }
 
-                intIndex = Strings.StrConv(prmTextA, VbStrConv.Narrow).IndexOf(Strings.StrConv(prmTextB, VbStrConv.Narrow));
-                if (intIndex >= 0)
+                string strNarrowB = Strings.StrConv(prmTextB, VbStrConv.Narrow);
+                intFound = Strings.StrConv(prmTextA, VbStrConv.Narrow).IndexOf(strNarrowB);
+                if (intFound >= 0)
                 {
-                    retMatch = prmTextA.Substring(intIndex, prmTextB.Length);
+                    //半角変換で濁点などが1文字増えるため、変換前の文字列での位置と長さに戻す
+                    intIndex = 0;
+                    while (Strings.StrConv(prmTextA.Substring(0, intIndex), VbStrConv.Narrow).Length < intFound)
+                    {
+                        intIndex++;
+                    }
+                    int intLength = 0;
+                    while (Strings.StrConv(prmTextA.Substring(intIndex, intLength), VbStrConv.Narrow).Length < strNarrowB.Length)
+                    {
+                        intLength++;
+                    }
+                    retMatch = prmTextA.Substring(intIndex, intLength);
                 }
 
-                intIndex = Strings.StrConv(prmTextA, VbStrConv.Lowercase).IndexOf(Strings.StrConv(prmTextB, VbStrConv.Lowercase));
-                if (intIndex >= 0)
+                intFound = Strings.StrConv(prmTextA, VbStrConv.Lowercase).IndexOf(Strings.StrConv(prmTextB, VbStrConv.Lowercase));
+                if (intFound >= 0)
                 {
+                    intIndex = intFound;
                     retMatch = prmTextA.Substring(intIndex, prmTextB.Length);
                 }
             }
 
             if (retMatch != "")
             {
-                if (prmTextA.Length == prmTextB.Length)
+                if (prmTextA.Length == retMatch.Length)
                 {
                     outMatchKind = CommonDefine.MatchKind.PerfectMatch;
                 }
-                else if (prmTextA.Substring(intIndex + prmTextB.Length).Length == 0)
+                else if (prmTextA.Substring(intIndex + retMatch.Length).Length == 0)
                 {
                     outMatchKind = CommonDefine.MatchKind.BackwardMatch;
                 }

@@ -19,6 +19,18 @@ namespace TimeRankGetter.Tests
         }
 
         [Fact]
+        public void MatchStringTakesTheMatchFromTheOriginalText()
+        {
+            CommonDefine.MatchKind kind;
+            // found only as katakana: the kind is from where it was found
+            Assert.Equal("はなまる", Check.MatchString("ラーメンはなまる", "ハナマル", out kind));
+            Assert.Equal(CommonDefine.MatchKind.BackwardMatch, kind);
+            // found only when narrowed, after voiced katakana that narrowing turns into two characters
+            Assert.Equal("ＢＡＲ", Check.MatchString("ダイニングＢＡＲ渋谷", "BAR", out kind));
+            Assert.Equal(CommonDefine.MatchKind.PartialMatch, kind);
+        }
+
+        [Fact]
         public void CryptStringRoundTrips()
         {
             string text = "[{\"json\":{\"theme_id\":\"12\",\"name\":\"宴会\"}}]";
