@@ -204,7 +204,7 @@ namespace ValriTia
             bool res = false;
             try
             {
-                res = client.DirectoryExists(prmRemoteDir);
+                res = client.DirectoryExists(prmRemoteDir) || client.FileExists(prmRemoteDir);
             }
             catch {}
             return res;
@@ -311,7 +311,10 @@ namespace ValriTia
                 }
 
             }
-            catch { }
+            catch
+            {
+                isSuccesful = false;
+            }
 
             return isSuccesful;
         }

@@ -101,6 +101,7 @@ namespace TimeRankGetter.Tests
                 using (FtpAccess ftp = new FtpAccess())
                 {
                     Assert.True(ftp.DownloadFileFromFtp(local, FtpAccess.FtpAppTimeRankPath + "9/" + Define.VersionFileName));
+                    Assert.True(ftp.FileOrDirExists(FtpAccess.FtpAppTimeRankPath + "9/" + Define.VersionFileName));
                 }
                 Assert.Equal(fileVersion, VersionFileAccess.GetVersionFromXml(local).FileVersion);
             }
