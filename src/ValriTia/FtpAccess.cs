@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Net;
 using System.IO;
+using System.Security.Authentication;
 
 
 namespace ValriTia
@@ -144,7 +145,8 @@ namespace ValriTia
             ftpClient.ConnectTimeout = 5000;
             ftpClient.DataConnectionType = FtpDataConnectionType.AutoActive;
             ftpClient.DownloadDataType = FtpDataType.Binary;
-            ftpClient.EncryptionMode = FtpEncryptionMode.None;
+            ftpClient.EncryptionMode = FtpEncryptionMode.Explicit;
+            ftpClient.SslProtocols = SslProtocols.Tls12;
             ftpClient.Connect();
             return ftpClient;
         }

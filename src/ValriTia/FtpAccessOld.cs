@@ -133,6 +133,8 @@ namespace ValriTia
         request.Method = prmRequest;
         request.KeepAlive = keepAlive;
         request.UsePassive = usePassive;
+        // 認証情報とデータを暗号化する（AUTH TLS）
+        request.EnableSsl = true;
         // ふつうはプロキシを使用しないからnullをセットしないと受付でエラーになる
         request.Proxy = null;
       }

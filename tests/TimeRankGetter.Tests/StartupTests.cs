@@ -1,8 +1,10 @@
+using FluentFTP;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using ValriTia;
@@ -102,6 +104,8 @@ namespace TimeRankGetter.Tests
                 {
                     Assert.True(ftp.DownloadFileFromFtp(local, FtpAccess.FtpAppTimeRankPath + "9/" + Define.VersionFileName));
                     Assert.True(ftp.FileOrDirExists(FtpAccess.FtpAppTimeRankPath + "9/" + Define.VersionFileName));
+                    // over TLS (AUTH TLS), with the stand-in's certificate checked
+                    Assert.True(((FtpClient)typeof(FtpAccess).GetProperty("client", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ftp)).IsEncrypted);
                 }
                 Assert.Equal(fileVersion, VersionFileAccess.GetVersionFromXml(local).FileVersion);
             }
