@@ -58,7 +58,7 @@ namespace ValriTia
 							string workUpdateDate = (string)dRecord["update_date"];
 							StringBuilder sbAddErrorMsg = new StringBuilder();
 							GroupMasterEntity resGroup = new GroupMasterEntity();
-							if (!string.IsNullOrEmpty(prmBelmeniaId))
+							if (!string.IsNullOrEmpty(workBelmeniaId))
 							{
 								resGroup.BelmeniaID = workBelmeniaId;
 							}

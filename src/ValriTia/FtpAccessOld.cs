@@ -109,6 +109,7 @@ namespace ValriTia
         fs.Close();
         reqStream.Close();
         FtpWebResponse response = (FtpWebResponse)request.GetResponse();
+        response.Close();
         errCode = FtpErrCode.SUCCESS;
       }
       catch ( Exception prm )

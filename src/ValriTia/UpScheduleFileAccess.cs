@@ -28,9 +28,10 @@ namespace ValriTia
                     XmlSerializer deserializer = new XmlSerializer(typeof(UpSchedule));
                     try
                     {
-                        FileStream sfs = new FileStream(prmPath, FileMode.Open, System.IO.FileAccess.Read , FileShare.ReadWrite);
-                        retUpSchedule = (UpSchedule)deserializer.Deserialize(sfs);
-                        sfs.Close();
+                        using (FileStream sfs = new FileStream(prmPath, FileMode.Open, System.IO.FileAccess.Read , FileShare.ReadWrite))
+                        {
+                            retUpSchedule = (UpSchedule)deserializer.Deserialize(sfs);
+                        }
                         break;
                     }
                     catch(Exception e)
@@ -58,9 +59,10 @@ namespace ValriTia
             XmlSerializer deserializer = new XmlSerializer(typeof(UpSchedule));
             try
             {
-                FileStream fsw = new FileStream(prmPath, FileMode.OpenOrCreate);
-                deserializer.Serialize(fsw, prmUpSchedule);
-                fsw.Close();
+                using (FileStream fsw = new FileStream(prmPath, FileMode.OpenOrCreate))
+                {
+                    deserializer.Serialize(fsw, prmUpSchedule);
+                }
             }
             catch(Exception e)
             {

@@ -27,9 +27,10 @@ namespace ValriTia
                     XmlSerializer deserializer = new XmlSerializer(typeof(Version));
                     try
                     {
-                        FileStream sfs = new FileStream(prmPath, FileMode.Open, System.IO.FileAccess.Read , FileShare.ReadWrite);
-                        retVersion = (Version)deserializer.Deserialize(sfs);
-                        sfs.Close();
+                        using (FileStream sfs = new FileStream(prmPath, FileMode.Open, System.IO.FileAccess.Read , FileShare.ReadWrite))
+                        {
+                            retVersion = (Version)deserializer.Deserialize(sfs);
+                        }
                         break;
                     }
                     catch(Exception e)
@@ -57,9 +58,10 @@ namespace ValriTia
             XmlSerializer deserializer = new XmlSerializer(typeof(Version));
             try
             {
-                FileStream fsw = new FileStream(prmPath, FileMode.OpenOrCreate);
-                deserializer.Serialize(fsw, prmVersion);
-                fsw.Close();
+                using (FileStream fsw = new FileStream(prmPath, FileMode.OpenOrCreate))
+                {
+                    deserializer.Serialize(fsw, prmVersion);
+                }
             }
             catch(Exception e)
             {
