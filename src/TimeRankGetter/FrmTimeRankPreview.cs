@@ -301,8 +301,10 @@ namespace TimeRankGetter
         private void DgvThemeList_CellClick(object sender, DataGridViewCellEventArgs e)
         {
             // Marks the theme as new so the reload rebuilds the shop and date lists for it. A
-            // click on any cell does this, even one in the row that is already selected.
+            // click on any cell does this, even one in the row that is already selected. While a
+            // reload is still running no other is started; the flag stays for the next one.
             themeChanged = true;
+            if (BgwReloadTimeRank.IsBusy) { return; }
             BgwReloadTimeRank.RunWorkerAsync();
         }
 
@@ -314,7 +316,9 @@ namespace TimeRankGetter
         private void BtnRefresh_Click(object sender, EventArgs e)
         {
             // Reloads without setting themeChanged, so the shop and date choices are kept. Only
-            // the chart is recomputed, using the current date, type and interval.
+            // the chart is recomputed, using the current date, type and interval. Nothing is
+            // started while a reload is still running.
+            if (BgwReloadTimeRank.IsBusy) { return; }
             BgwReloadTimeRank.RunWorkerAsync();
         }
 
