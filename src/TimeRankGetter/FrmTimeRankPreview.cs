@@ -3,7 +3,8 @@
  * for it in each time-of-day slot. Each slot's count is drawn as a row of red cells, and the
  * slot's label is tinted orange when the selected shop has a timer time inside it. Every reload
  * goes through one BackgroundWorker whose DoWork hands the whole rebuild back to the UI thread
- * with Invoke, while progress 0 and 100 show and hide a full-window loading picture. The
+ * with Invoke, while progress 0 and 100 show and hide a full-window loading picture; a reload
+ * that throws is logged and the picture hidden when the worker completes. The
  * themeChanged flag decides whether the shop and date drop-downs are rebuilt or only the chart is
  * recomputed. The load handler must run first, since it creates the chart table and column layout
  * that every reload fills.
@@ -291,6 +292,21 @@ namespace TimeRankGetter
             {
                 PicLoading.Visible = false;
             }
+        }
+
+        /// <summary>
+        /// Handles the RunWorkerCompleted event of the BgwReloadTimeRank control.
+        /// </summary>
+        /// <param name="sender">The source of the event.</param>
+        /// <param name="e">The <see cref="RunWorkerCompletedEventArgs"/> instance containing the event data.</param>
+        private void BgwReloadTimeRank_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            // A reload that threw never reported 100, so its error is logged and the picture hidden here.
+            if (e.Error != null)
+            {
+                Log.Output(Define.LogKindError, "タイムランク表示更新時にエラー発生", e.Error.ToString(), false);
+            }
+            PicLoading.Visible = false;
         }
 
         /// <summary>
@@ -1037,6 +1053,7 @@ namespace TimeRankGetter
             this.BgwReloadTimeRank.WorkerReportsProgress = true;
             this.BgwReloadTimeRank.DoWork += new System.ComponentModel.DoWorkEventHandler(this.BgwReloadTimeRank_DoWork);
             this.BgwReloadTimeRank.ProgressChanged += new System.ComponentModel.ProgressChangedEventHandler(this.BgwReloadTimeRank_ProgressChanged);
+            this.BgwReloadTimeRank.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(this.BgwReloadTimeRank_RunWorkerCompleted);
             // 
             // PicLoading
             // 

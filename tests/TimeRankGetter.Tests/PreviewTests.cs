@@ -1,8 +1,10 @@
 using System;
 using System.ComponentModel;
 using System.Data;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using ValriTia;
 using Xunit;
 
 namespace TimeRankGetter.Tests
@@ -53,6 +55,17 @@ namespace TimeRankGetter.Tests
             }))
             {
                 Assert.False(form.PicLoading.Visible);
+            }
+        }
+
+        [Fact]
+        public void FailedReloadIsLoggedAndUncoversTheWindow()
+        {
+            // an id column that is not a long makes the reload throw
+            using (FrmTimeRankPreview form = ShowAndSettle(typeof(int), f => { }))
+            {
+                Assert.False(form.PicLoading.Visible);
+                Assert.Contains(Log.LogQueue.ToArray().OfType<LogData>(), l => l.Detail != null && l.Detail.Contains("InvalidCastException"));
             }
         }
     }
