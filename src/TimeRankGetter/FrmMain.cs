@@ -53,6 +53,8 @@ namespace TimeRankGetter
 
         private Dictionary<long, int> shopNumSpDic = new Dictionary<long, int>();    //テーマ別登録店舗数辞書（SP店舗）
 
+        private readonly object dicLock = new object();     //収集スレッド間で共有する辞書のロック
+
         private Dictionary<long, int> errorCountDic = new Dictionary<long, int>();
 
         //情報収集対象時間[分]
@@ -774,9 +776,12 @@ namespace TimeRankGetter
                     string jsonPath = Define.ShopIdListPath + "\\" + prmThemeId.ToString() + ".json";
                     //タイムランク情報リスト
                     List<TimeRankEntity> rankEntities = new List<TimeRankEntity>();
-                    if (timeRankDic.ContainsKey(prmThemeId))
+                    lock (dicLock)
                     {
-                        rankEntities = timeRankDic[prmThemeId];
+                        if (timeRankDic.ContainsKey(prmThemeId))
+                        {
+                            rankEntities = timeRankDic[prmThemeId];
+                        }
                     }
                     //HTMLソース取得クライアント
                     WebClient cli = new WebClient();
@@ -976,21 +981,24 @@ namespace TimeRankGetter
                         }
                     }
 
-                    if (timeRankDic.ContainsKey(prmThemeId))
+                    lock (dicLock)
                     {
-                        timeRankDic.Remove(prmThemeId);
+                        if (timeRankDic.ContainsKey(prmThemeId))
+                        {
+                            timeRankDic.Remove(prmThemeId);
+                        }
+                        timeRankDic.Add(prmThemeId, rankEntities);
+                        if (shopNumDic.ContainsKey(prmThemeId))
+                        {
+                            shopNumDic.Remove(prmThemeId);
+                        }
+                        shopNumDic.Add(prmThemeId, shopNum - iNowCount);
+                        if (shopNumSpDic.ContainsKey(prmThemeId))
+                        {
+                            shopNumSpDic.Remove(prmThemeId);
+                        }
+                        shopNumSpDic.Add(prmThemeId, iNowCount);
                     }
-                    timeRankDic.Add(prmThemeId, rankEntities);
-                    if (shopNumDic.ContainsKey(prmThemeId))
-                    {
-                        shopNumDic.Remove(prmThemeId);
-                    }
-                    shopNumDic.Add(prmThemeId, shopNum - iNowCount);
-                    if (shopNumSpDic.ContainsKey(prmThemeId))
-                    {
-                        shopNumSpDic.Remove(prmThemeId);
-                    }
-                    shopNumSpDic.Add(prmThemeId, iNowCount);
                 }
                 catch (Exception ex)
                 {
