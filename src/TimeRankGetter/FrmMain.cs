@@ -1005,13 +1005,16 @@ namespace TimeRankGetter
                     Log.Output(Define.LogKindError, "[" + prmThemeId.ToString() + "]" + prmUrl + "\r\nの取得に失敗", ex.ToString(), false);
                     if (ex.Message.IndexOf("404") >= 0 || ex.Message.IndexOf("500") >= 0)
                     {
-                        if (errorCountDic.ContainsKey(prmThemeId))
+                        lock (dicLock)
                         {
-                            errorCountDic[prmThemeId] += 1;
-                        }
-                        else
-                        {
-                            errorCountDic.Add(prmThemeId, 1);
+                            if (errorCountDic.ContainsKey(prmThemeId))
+                            {
+                                errorCountDic[prmThemeId] += 1;
+                            }
+                            else
+                            {
+                                errorCountDic.Add(prmThemeId, 1);
+                            }
                         }
                     }
                     //タイムアウトならば、リトライする
