@@ -739,11 +739,14 @@ namespace TimeRankGetter
         private void DoCollection() {
             try {
                 while (true) {
-                    if (workQueue.Count <= 0) {
-                            break;
-                    }
+                    string[] param;
+                    lock (workQueue.SyncRoot) {
+                        if (workQueue.Count <= 0) {
+                                break;
+                        }
 
-                    string[] param = (string[])this.workQueue.Dequeue();
+                        param = (string[])this.workQueue.Dequeue();
+                    }
 
                     int themeId = int.Parse(param[0]);
                     String url = param[1];
