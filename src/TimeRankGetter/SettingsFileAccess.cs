@@ -56,9 +56,10 @@ namespace TimeRankGetter
                 XmlSerializer serializer = new XmlSerializer(typeof(Settings));
                 try
                 {
-                    FileStream writer = new FileStream(Define.SettingSavePath, FileMode.Open);
-                    settings = (Settings)serializer.Deserialize(writer);
-                    writer.Close();
+                    using (FileStream writer = new FileStream(Define.SettingSavePath, FileMode.Open))
+                    {
+                        settings = (Settings)serializer.Deserialize(writer);
+                    }
                 }
                 catch(Exception ex)
                 {
@@ -78,9 +79,10 @@ namespace TimeRankGetter
             try
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(Settings));
-                FileStream writer = new FileStream(Define.SettingSavePath, FileMode.OpenOrCreate);
-                serializer.Serialize(writer, prmSettings);
-                writer.Close();
+                using (FileStream writer = new FileStream(Define.SettingSavePath, FileMode.OpenOrCreate))
+                {
+                    serializer.Serialize(writer, prmSettings);
+                }
             }
             catch (Exception ex)
             {
