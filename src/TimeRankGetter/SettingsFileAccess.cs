@@ -75,14 +75,16 @@ namespace TimeRankGetter
             {
                 Directory.CreateDirectory(Define.BelmeNiaFolderPath);
             }
-            ValriTia.FileAccess.DeleteFileSync(Define.SettingSavePath);
             try
             {
+                //一時ファイルに書き終えてから元の設定ファイルと差し替える
                 XmlSerializer serializer = new XmlSerializer(typeof(Settings));
-                using (FileStream writer = new FileStream(Define.SettingSavePath, FileMode.OpenOrCreate))
+                using (FileStream writer = new FileStream(Define.SettingSavePath + ".tmp", FileMode.Create))
                 {
                     serializer.Serialize(writer, prmSettings);
                 }
+                ValriTia.FileAccess.DeleteFileSync(Define.SettingSavePath);
+                File.Move(Define.SettingSavePath + ".tmp", Define.SettingSavePath);
             }
             catch (Exception ex)
             {
