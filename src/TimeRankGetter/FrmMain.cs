@@ -53,6 +53,8 @@ namespace TimeRankGetter
 
         private Dictionary<long, int> shopNumSpDic = new Dictionary<long, int>();    //テーマ別登録店舗数辞書（SP店舗）
 
+        private readonly object dicLock = new object();     //収集スレッド間で共有する辞書のロック
+
         private Dictionary<long, int> errorCountDic = new Dictionary<long, int>();
 
         //情報収集対象時間[分]
@@ -737,11 +739,14 @@ namespace TimeRankGetter
         private void DoCollection() {
             try {
                 while (true) {
-                    if (workQueue.Count <= 0) {
-                            break;
-                    }
+                    string[] param;
+                    lock (workQueue.SyncRoot) {
+                        if (workQueue.Count <= 0) {
+                                break;
+                        }
 
-                    string[] param = (string[])this.workQueue.Dequeue();
+                        param = (string[])this.workQueue.Dequeue();
+                    }
 
                     int themeId = int.Parse(param[0]);
                     String url = param[1];
@@ -774,9 +779,12 @@ namespace TimeRankGetter
                     string jsonPath = Define.ShopIdListPath + "\\" + prmThemeId.ToString() + ".json";
                     //タイムランク情報リスト
                     List<TimeRankEntity> rankEntities = new List<TimeRankEntity>();
-                    if (timeRankDic.ContainsKey(prmThemeId))
+                    lock (dicLock)
                     {
-                        rankEntities = timeRankDic[prmThemeId];
+                        if (timeRankDic.ContainsKey(prmThemeId))
+                        {
+                            rankEntities = timeRankDic[prmThemeId];
+                        }
                     }
                     //HTMLソース取得クライアント
                     WebClient cli = new WebClient();
@@ -976,34 +984,40 @@ namespace TimeRankGetter
                         }
                     }
 
-                    if (timeRankDic.ContainsKey(prmThemeId))
+                    lock (dicLock)
                     {
-                        timeRankDic.Remove(prmThemeId);
+                        if (timeRankDic.ContainsKey(prmThemeId))
+                        {
+                            timeRankDic.Remove(prmThemeId);
+                        }
+                        timeRankDic.Add(prmThemeId, rankEntities);
+                        if (shopNumDic.ContainsKey(prmThemeId))
+                        {
+                            shopNumDic.Remove(prmThemeId);
+                        }
+                        shopNumDic.Add(prmThemeId, shopNum - iNowCount);
+                        if (shopNumSpDic.ContainsKey(prmThemeId))
+                        {
+                            shopNumSpDic.Remove(prmThemeId);
+                        }
+                        shopNumSpDic.Add(prmThemeId, iNowCount);
                     }
-                    timeRankDic.Add(prmThemeId, rankEntities);
-                    if (shopNumDic.ContainsKey(prmThemeId))
-                    {
-                        shopNumDic.Remove(prmThemeId);
-                    }
-                    shopNumDic.Add(prmThemeId, shopNum - iNowCount);
-                    if (shopNumSpDic.ContainsKey(prmThemeId))
-                    {
-                        shopNumSpDic.Remove(prmThemeId);
-                    }
-                    shopNumSpDic.Add(prmThemeId, iNowCount);
                 }
                 catch (Exception ex)
                 {
                     Log.Output(Define.LogKindError, "[" + prmThemeId.ToString() + "]" + prmUrl + "\r\nの取得に失敗", ex.ToString(), false);
                     if (ex.Message.IndexOf("404") >= 0 || ex.Message.IndexOf("500") >= 0)
                     {
-                        if (errorCountDic.ContainsKey(prmThemeId))
+                        lock (dicLock)
                         {
-                            errorCountDic[prmThemeId] += 1;
-                        }
-                        else
-                        {
-                            errorCountDic.Add(prmThemeId, 1);
+                            if (errorCountDic.ContainsKey(prmThemeId))
+                            {
+                                errorCountDic[prmThemeId] += 1;
+                            }
+                            else
+                            {
+                                errorCountDic.Add(prmThemeId, 1);
+                            }
                         }
                     }
                     //タイムアウトならば、リトライする

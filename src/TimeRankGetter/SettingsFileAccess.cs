@@ -56,9 +56,10 @@ namespace TimeRankGetter
                 XmlSerializer serializer = new XmlSerializer(typeof(Settings));
                 try
                 {
-                    FileStream writer = new FileStream(Define.SettingSavePath, FileMode.Open);
-                    settings = (Settings)serializer.Deserialize(writer);
-                    writer.Close();
+                    using (FileStream writer = new FileStream(Define.SettingSavePath, FileMode.Open))
+                    {
+                        settings = (Settings)serializer.Deserialize(writer);
+                    }
                 }
                 catch(Exception ex)
                 {
@@ -74,13 +75,16 @@ namespace TimeRankGetter
             {
                 Directory.CreateDirectory(Define.BelmeNiaFolderPath);
             }
-            ValriTia.FileAccess.DeleteFileSync(Define.SettingSavePath);
             try
             {
+                //一時ファイルに書き終えてから元の設定ファイルと差し替える
                 XmlSerializer serializer = new XmlSerializer(typeof(Settings));
-                FileStream writer = new FileStream(Define.SettingSavePath, FileMode.OpenOrCreate);
-                serializer.Serialize(writer, prmSettings);
-                writer.Close();
+                using (FileStream writer = new FileStream(Define.SettingSavePath + ".tmp", FileMode.Create))
+                {
+                    serializer.Serialize(writer, prmSettings);
+                }
+                ValriTia.FileAccess.DeleteFileSync(Define.SettingSavePath);
+                File.Move(Define.SettingSavePath + ".tmp", Define.SettingSavePath);
             }
             catch (Exception ex)
             {
