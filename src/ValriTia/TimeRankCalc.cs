@@ -86,13 +86,13 @@ namespace ValriTia
                     int recruitAverage = 0;
                     if (recruitDayRegistered.Count > 0)
                     {
-                        recruitAverage = (int)Math.Ceiling((decimal)recruitRegisteredNumber / (decimal)recruitDayRegistered.Count);
+                        recruitAverage = (int)Math.Ceiling((decimal)recruitRegisteredNumber / recruitDayRegistered.Count);
                     }
 
                     int ticketAverage = 0;
                     if (ticketDayRegistered.Count > 0)
                     {
-                        ticketAverage = (int)Math.Ceiling((decimal)ticketRegisteredNumber / (decimal)ticketDayRegistered.Count);
+                        ticketAverage = (int)Math.Ceiling((decimal)ticketRegisteredNumber / ticketDayRegistered.Count);
                     }
 
                     //時刻をDictionaryに記録
@@ -160,7 +160,7 @@ namespace ValriTia
             try
             {
                 int toriritsu = 1;
-                int registerBorder = (int)((decimal)prmShopCount * ((decimal)toriritsu / 100));
+                int registerBorder = (int)(prmShopCount * ((decimal)toriritsu / 100));
                 if (registerBorder <= 0)
                 {
                     registerBorder = 1;
@@ -193,7 +193,7 @@ namespace ValriTia
                             int lowestBegin = 0;
                             int subLowestBegin = 0;
 
-                            int totalRecruitLowest = 2147483647;
+                            int totalRecruitLowest = int.MaxValue;
                             int tmpResult = 0;
                             foreach (var data in recruitList)
                             {
@@ -223,7 +223,7 @@ namespace ValriTia
                             //最終的に変化した区間を算出
                             int subLowestBeginEnd = subLowestBegin;
 
-                            totalRecruitLowest = 2147483647;
+                            totalRecruitLowest = int.MaxValue;
                             for (int s = subLowestBegin; s < (lowestBegin + 3); s++)
                             {
                                 int total = prmAverageDic[timeTmp.AddMinutes(s).ToString("HH:mm", DateTimeFormatInfo.InvariantInfo)];
@@ -336,27 +336,27 @@ namespace ValriTia
                 List<PageViewEntity> pageViewList = PhpAccess.SelectPageView(prmShopId);
 
                 //データがあるか確認
-                bool yeah = false;
+                bool hasPageView = false;
                 foreach (PageViewEntity pageView in pageViewList)
                 {
                     if (pageView.PvTimeCount != 0)
                     {
-                        yeah = true;
+                        hasPageView = true;
                         break;
                     }
                 }
 
-                if (pageViewList.Count > 0 & yeah)
+                if (pageViewList.Count > 0 & hasPageView)
                 {
                     //空の場合
                     if (prmTimerList.Count <= 0)
                     {
                         Log.Output(Log.LogKindInfo, "タイムランクから取得した更新時刻なし", "", false);
 
-                        int totalPvDayroom = 0;
+                        int totalPvCount = 0;
                         foreach (PageViewEntity pageView in pageViewList)
                         {
-                            totalPvDayroom += pageView.PvTimeCount;
+                            totalPvCount += pageView.PvTimeCount;
                         }
 
 
@@ -365,9 +365,9 @@ namespace ValriTia
                         foreach (PageViewEntity pageView in pageViewList)
                         {
                             int pvnum = 0;
-                            if (totalPvDayroom > 0)
+                            if (totalPvCount > 0)
                             {
-                                pvnum = (int)Math.Round((decimal)24 * ((decimal)pageView.PvTimeCount / (decimal)totalPvDayroom));
+                                pvnum = (int)Math.Round(24 * ((decimal)pageView.PvTimeCount / totalPvCount));
                             }
                             if (pvnum > 0)
                             {
@@ -604,11 +604,11 @@ namespace ValriTia
             {
                 DateTime registTime = DateTime.Now;
                 prmTimerList.Sort();
-                int tmp = 1;
+                int timerId = 1;
 
                 foreach (string timer in prmTimerList)
                 {
-                    TimeRankTimerEntity timeRankTimerEntity = PhpAccess.SelectTimeRankTimer(prmShopId, prmThemeId, prmThemeType, tmp);
+                    TimeRankTimerEntity timeRankTimerEntity = PhpAccess.SelectTimeRankTimer(prmShopId, prmThemeId, prmThemeType, timerId);
 
                     if (timeRankTimerEntity.ThemeID != 0)
                     {
@@ -626,13 +626,13 @@ namespace ValriTia
                         timeRankTimerEntity.ShopID = prmShopId;
                         timeRankTimerEntity.ThemeID = prmThemeId;
                         timeRankTimerEntity.ThemeType = prmThemeType;
-                        timeRankTimerEntity.TimerID = tmp;
+                        timeRankTimerEntity.TimerID = timerId;
                         timeRankTimerEntity.Time = timer;
                         timeRankTimerEntity.RegistDate = registTime;
                         timeRankTimerEntity.UpdateDate = registTime;
                         PhpAccess.InsertTimeRankTimer(timeRankTimerEntity);
                     }
-                    tmp++;
+                    timerId++;
                 }
             }
             catch (Exception e)
@@ -648,9 +648,8 @@ namespace ValriTia
         /// <returns></returns>
         private static string GenerateRandomMinute(int prmSeed)
         {
-            int minute = 0;
-            Random s = new System.Random(prmSeed);
-            minute = s.Next(60);
+            Random random = new Random(prmSeed);
+            int minute = random.Next(60);
             return minute.ToString("00");
         }
     }
