@@ -610,10 +610,10 @@ namespace ValriTia
 							}
 							if (!string.IsNullOrEmpty(workThemeID))
 							{
-								long tworkItemCorrespondence = 0;
-								if (long.TryParse(workThemeID, out tworkItemCorrespondence))
+								long tworkThemeID = 0;
+								if (long.TryParse(workThemeID, out tworkThemeID))
 								{
-									resShopTheme.ThemeID = tworkItemCorrespondence;
+									resShopTheme.ThemeID = tworkThemeID;
 								}
 								else
 								{
@@ -735,10 +735,10 @@ namespace ValriTia
 							}
 							if (!string.IsNullOrEmpty(workThemeID))
 							{
-								long tworkItemCorrespondence = 0;
-								if (long.TryParse(workThemeID, out tworkItemCorrespondence))
+								long tworkThemeID = 0;
+								if (long.TryParse(workThemeID, out tworkThemeID))
 								{
-									resShopTheme.ThemeID = tworkItemCorrespondence;
+									resShopTheme.ThemeID = tworkThemeID;
 								}
 								else
 								{
@@ -861,10 +861,10 @@ namespace ValriTia
 							}
 							if (!string.IsNullOrEmpty(workThemeID))
 							{
-								long tworkItemCorrespondence = 0;
-								if (long.TryParse(workThemeID, out tworkItemCorrespondence))
+								long tworkThemeID = 0;
+								if (long.TryParse(workThemeID, out tworkThemeID))
 								{
-									resShopTheme.ThemeID = tworkItemCorrespondence;
+									resShopTheme.ThemeID = tworkThemeID;
 								}
 								else
 								{

@@ -91,7 +91,7 @@ namespace ValriTia
                     {
                         foreach (Dictionary<string, object> record in findResult)
                         {
-                            var perID = (string)record["shop_id"];
+                            var shopID = (string)record["shop_id"];
                             var belmeniaID = (string)record["belmenia_id"];
                             var groupID = (string)record["group_id"];
                             var shopName = (string)record["shop_name"];    // 要デコード
@@ -126,16 +126,16 @@ namespace ValriTia
                             ShopMasterEntity shop = new ShopMasterEntity();
 
                             // ShopID
-                            if (!string.IsNullOrEmpty(perID))
+                            if (!string.IsNullOrEmpty(shopID))
                             {
                                 long resultLong = 0;
-                                if (long.TryParse(perID, out resultLong))
+                                if (long.TryParse(shopID, out resultLong))
                                 {
                                     shop.ShopID = resultLong;
                                 }
                                 else
                                 {
-                                    sb.Append("shop_idエラー[" + perID + "]\r\n");
+                                    sb.Append("shop_idエラー[" + shopID + "]\r\n");
                                 }
                             }
                             else
@@ -247,7 +247,7 @@ namespace ValriTia
 
                             if (!string.IsNullOrEmpty(sb.ToString()))
                             {
-                                sb.Append("ShopID[" + perID + "]データをスキップします");
+                                sb.Append("ShopID[" + shopID + "]データをスキップします");
                                 Log.Output(Log.LogKindError, "データエラー", sb.ToString());
                             }
                             else
@@ -323,7 +323,7 @@ namespace ValriTia
                     {
                         foreach (Dictionary<string, object> record in findResult)
                         {
-                            var perID = (string)record["shop_id"];
+                            var shopID = (string)record["shop_id"];
                             var belmeniaID = (string)record["belmenia_id"];
                             var groupID = (string)record["group_id"];
                             var shopName = (string)record["shop_name"];    // 要デコード
@@ -358,16 +358,16 @@ namespace ValriTia
                             var shop = new ShopMasterEntity();
 
                             // ShopID
-                            if (!string.IsNullOrEmpty(perID))
+                            if (!string.IsNullOrEmpty(shopID))
                             {
                                 long resultLong = 0;
-                                if (long.TryParse(perID, out resultLong))
+                                if (long.TryParse(shopID, out resultLong))
                                 {
                                     shop.ShopID = resultLong;
                                 }
                                 else
                                 {
-                                    sb.Append("shop_idエラー[" + perID + "]\r\n");
+                                    sb.Append("shop_idエラー[" + shopID + "]\r\n");
                                 }
                             }
                             else
@@ -479,7 +479,7 @@ namespace ValriTia
 
                             if (!string.IsNullOrEmpty(sb.ToString()))
                             {
-                                sb.Append("ShopID[" + perID + "]データをスキップします");
+                                sb.Append("ShopID[" + shopID + "]データをスキップします");
                                 Log.Output(Log.LogKindError, "データエラー", sb.ToString());
                             }
                             else
@@ -558,7 +558,7 @@ namespace ValriTia
                     {
                         foreach (Dictionary<string, object> record in findResult)
                         {
-                            var perID = (string)record["shop_id"];
+                            var shopID = (string)record["shop_id"];
                             var belmeniaID = (string)record["belmenia_id"];
                             var groupID = (string)record["group_id"];
                             var shopName = (string)record["shop_name"];    // 要デコード
@@ -593,16 +593,16 @@ namespace ValriTia
                             var shop = new ShopMasterEntity();
 
                             // ShopID
-                            if (!string.IsNullOrEmpty(perID))
+                            if (!string.IsNullOrEmpty(shopID))
                             {
                                 long resultLong = 0;
-                                if (long.TryParse(perID, out resultLong))
+                                if (long.TryParse(shopID, out resultLong))
                                 {
                                     shop.ShopID = resultLong;
                                 }
                                 else
                                 {
-                                    sb.Append("shop_idエラー[" + perID + "]\r\n");
+                                    sb.Append("shop_idエラー[" + shopID + "]\r\n");
                                 }
                             }
                             else
@@ -714,7 +714,7 @@ namespace ValriTia
 
                             if (!string.IsNullOrEmpty(sb.ToString()))
                             {
-                                sb.Append("ShopID[" + perID + "]データをスキップします");
+                                sb.Append("ShopID[" + shopID + "]データをスキップします");
                                 Log.Output(Log.LogKindError, "データエラー", sb.ToString());
                             }
                             else
@@ -792,7 +792,7 @@ namespace ValriTia
                     {
                         foreach (Dictionary<string, object> record in findResult)
                         {
-                            var perID = (string)record["shop_id"];
+                            var shopID = (string)record["shop_id"];
                             var belmeniaID = (string)record["belmenia_id"];
                             var groupID = (string)record["group_id"];
                             var shopName = (string)record["shop_name"];    // 要デコード
@@ -827,16 +827,16 @@ namespace ValriTia
                             var shop = new ShopMasterEntity();
 
                             // ShopID
-                            if (!string.IsNullOrEmpty(perID))
+                            if (!string.IsNullOrEmpty(shopID))
                             {
                                 long resultLong = 0;
-                                if (long.TryParse(perID, out resultLong))
+                                if (long.TryParse(shopID, out resultLong))
                                 {
                                     shop.ShopID = resultLong;
                                 }
                                 else
                                 {
-                                    sb.Append("shop_idエラー[" + perID + "]\r\n");
+                                    sb.Append("shop_idエラー[" + shopID + "]\r\n");
                                 }
                             }
                             else
@@ -948,7 +948,7 @@ namespace ValriTia
 
                             if (!string.IsNullOrEmpty(sb.ToString()))
                             {
-                                sb.Append("ShopID[" + perID + "]データをスキップします");
+                                sb.Append("ShopID[" + shopID + "]データをスキップします");
                                 Log.Output(Log.LogKindError, "データエラー", sb.ToString());
                             }
                             else

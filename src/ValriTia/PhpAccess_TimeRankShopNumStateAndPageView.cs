@@ -164,7 +164,7 @@ namespace ValriTia
                                 // Get値設定
                                 if (!string.IsNullOrEmpty(rThemeId))
                                 {
-                                    Int64 rValue = 0l;
+                                    Int64 rValue = 0L;
                                     if (Int64.TryParse(rThemeId, out rValue))
                                     {
                                         rRecord.ThemeID = rValue;
@@ -415,7 +415,7 @@ namespace ValriTia
                                 // Get値設定
                                 if (!string.IsNullOrEmpty(rShopId))
                                 {
-                                    Int64 rValue = 0l;
+                                    Int64 rValue = 0L;
                                     if (Int64.TryParse(rShopId, out rValue))
                                     {
                                         rRecord.ShopID = rValue;
@@ -446,7 +446,7 @@ namespace ValriTia
 
                                 if (!string.IsNullOrEmpty(rThemeId))
                                 {
-                                    Int64 rValue = 0l;
+                                    Int64 rValue = 0L;
                                     if (Int64.TryParse(rThemeId, out rValue))
                                     {
                                         rRecord.ThemeID = rValue;
@@ -577,7 +577,7 @@ namespace ValriTia
                                 // Get値設定
                                 if (!string.IsNullOrEmpty(rShopId))
                                 {
-                                    Int64 rValue = 0l;
+                                    Int64 rValue = 0L;
                                     if (Int64.TryParse(rShopId, out rValue))
                                     {
                                         rRecord.ShopID = rValue;
@@ -608,7 +608,7 @@ namespace ValriTia
 
                                 if (!string.IsNullOrEmpty(rThemeId))
                                 {
-                                    Int64 rValue = 0l;
+                                    Int64 rValue = 0L;
                                     if (Int64.TryParse(rThemeId, out rValue))
                                     {
                                         rRecord.ThemeID = rValue;
@@ -909,7 +909,7 @@ namespace ValriTia
                             // Get値設定
                             if (!string.IsNullOrEmpty(rShopId))
                             {
-                                Int64 rValue = 0l;
+                                Int64 rValue = 0L;
                                 if (Int64.TryParse(rShopId, out rValue))
                                 {
                                     rRecord.ShopID = rValue;
@@ -1048,7 +1048,7 @@ namespace ValriTia
                                 // Get値設定
                                 if (!string.IsNullOrEmpty(rShopId))
                                 {
-                                    Int64 rValue = 0l;
+                                    Int64 rValue = 0L;
                                     if (Int64.TryParse(rShopId, out rValue))
                                     {
                                         rRecord.ShopID = rValue;

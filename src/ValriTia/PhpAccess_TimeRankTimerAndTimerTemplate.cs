@@ -62,10 +62,10 @@ namespace ValriTia
                             TimeRankTimerEntity vData = new TimeRankTimerEntity();
                             if (!string.IsNullOrEmpty(vShopId))
                             {
-                                long sID = 0;
-                                if (long.TryParse(vShopId, out sID))
+                                long resultLong = 0;
+                                if (long.TryParse(vShopId, out resultLong))
                                 {
-                                    vData.ShopID = sID;
+                                    vData.ShopID = resultLong;
                                 }
                                 else
                                 {
@@ -79,10 +79,10 @@ namespace ValriTia
 
                             if (!string.IsNullOrEmpty(vThemeId))
                             {
-                                long sID = 0;
-                                if (long.TryParse(vThemeId, out sID))
+                                long resultLong = 0;
+                                if (long.TryParse(vThemeId, out resultLong))
                                 {
-                                    vData.ThemeID = sID;
+                                    vData.ThemeID = resultLong;
                                 }
                                 else
                                 {
@@ -105,10 +105,10 @@ namespace ValriTia
 
                             if (!string.IsNullOrEmpty(vTimerId))
                             {
-                                int sID = 0;
-                                if (int.TryParse(vTimerId, out sID))
+                                int resultInt = 0;
+                                if (int.TryParse(vTimerId, out resultInt))
                                 {
-                                    vData.TimerID = sID;
+                                    vData.TimerID = resultInt;
                                 }
                                 else
                                 {
@@ -123,10 +123,10 @@ namespace ValriTia
 
                             if (!string.IsNullOrEmpty(vRegistDate))
                             {
-                                DateTime sID = CommonDefine.NullDate;
-                                if (DateTime.TryParse(vRegistDate, out sID))
+                                DateTime resultDt = CommonDefine.NullDate;
+                                if (DateTime.TryParse(vRegistDate, out resultDt))
                                 {
-                                    vData.RegistDate = sID;
+                                    vData.RegistDate = resultDt;
                                 }
                                 else
                                 {
@@ -136,10 +136,10 @@ namespace ValriTia
 
                             if (!string.IsNullOrEmpty(vUpdateDate))
                             {
-                                DateTime sID = CommonDefine.NullDate;
-                                if (DateTime.TryParse(vUpdateDate, out sID))
+                                DateTime resultDt = CommonDefine.NullDate;
+                                if (DateTime.TryParse(vUpdateDate, out resultDt))
                                 {
-                                    vData.UpdateDate = sID;
+                                    vData.UpdateDate = resultDt;
                                 }
                                 else
                                 {
@@ -507,10 +507,10 @@ namespace ValriTia
                             TimerTemplateEntity vData = new TimerTemplateEntity();
                             if (!string.IsNullOrEmpty(vShopId))
                             {
-                                long sID = 0;
-                                if (long.TryParse(vShopId, out sID))
+                                long resultLong = 0;
+                                if (long.TryParse(vShopId, out resultLong))
                                 {
-                                    vData.ShopID = sID;
+                                    vData.ShopID = resultLong;
                                 }
                                 else
                                 {
@@ -593,10 +593,10 @@ namespace ValriTia
 
                             if (!string.IsNullOrEmpty(vTemplateId1))
                             {
-                                int sID = 0;
-                                if (int.TryParse(vTemplateId1, out sID))
+                                int resultInt = 0;
+                                if (int.TryParse(vTemplateId1, out resultInt))
                                 {
-                                    vData.TemplateID1 = sID;
+                                    vData.TemplateID1 = resultInt;
                                 }
                                 else
                                 {
@@ -605,10 +605,10 @@ namespace ValriTia
                             }
                             if (!string.IsNullOrEmpty(vTemplateId2))
                             {
-                                int sID = 0;
-                                if (int.TryParse(vTemplateId2, out sID))
+                                int resultInt = 0;
+                                if (int.TryParse(vTemplateId2, out resultInt))
                                 {
-                                    vData.TemplateID2 = sID;
+                                    vData.TemplateID2 = resultInt;
                                 }
                                 else
                                 {
@@ -617,10 +617,10 @@ namespace ValriTia
                             }
                             if (!string.IsNullOrEmpty(vTemplateId3))
                             {
-                                int sID = 0;
-                                if (int.TryParse(vTemplateId3, out sID))
+                                int resultInt = 0;
+                                if (int.TryParse(vTemplateId3, out resultInt))
                                 {
-                                    vData.TemplateID3 = sID;
+                                    vData.TemplateID3 = resultInt;
                                 }
                                 else
                                 {
@@ -629,10 +629,10 @@ namespace ValriTia
                             }
                             if (!string.IsNullOrEmpty(vTemplateId4))
                             {
-                                int sID = 0;
-                                if (int.TryParse(vTemplateId4, out sID))
+                                int resultInt = 0;
+                                if (int.TryParse(vTemplateId4, out resultInt))
                                 {
-                                    vData.TemplateID4 = sID;
+                                    vData.TemplateID4 = resultInt;
                                 }
                                 else
                                 {
@@ -641,10 +641,10 @@ namespace ValriTia
                             }
                             if (!string.IsNullOrEmpty(vTemplateId5))
                             {
-                                int sID = 0;
-                                if (int.TryParse(vTemplateId5, out sID))
+                                int resultInt = 0;
+                                if (int.TryParse(vTemplateId5, out resultInt))
                                 {
-                                    vData.TemplateID5 = sID;
+                                    vData.TemplateID5 = resultInt;
                                 }
                                 else
                                 {
@@ -653,10 +653,10 @@ namespace ValriTia
                             }
                             if (!string.IsNullOrEmpty(vTemplateId6))
                             {
-                                int sID = 0;
-                                if (int.TryParse(vTemplateId6, out sID))
+                                int resultInt = 0;
+                                if (int.TryParse(vTemplateId6, out resultInt))
                                 {
-                                    vData.TemplateID6 = sID;
+                                    vData.TemplateID6 = resultInt;
                                 }
                                 else
                                 {
@@ -665,10 +665,10 @@ namespace ValriTia
                             }
                             if (!string.IsNullOrEmpty(vTemplateId7))
                             {
-                                int sID = 0;
-                                if (int.TryParse(vTemplateId7, out sID))
+                                int resultInt = 0;
+                                if (int.TryParse(vTemplateId7, out resultInt))
                                 {
-                                    vData.TemplateID7 = sID;
+                                    vData.TemplateID7 = resultInt;
                                 }
                                 else
                                 {
@@ -677,10 +677,10 @@ namespace ValriTia
                             }
                             if (!string.IsNullOrEmpty(vTemplateId8))
                             {
-                                int sID = 0;
-                                if (int.TryParse(vTemplateId8, out sID))
+                                int resultInt = 0;
+                                if (int.TryParse(vTemplateId8, out resultInt))
                                 {
-                                    vData.TemplateID8 = sID;
+                                    vData.TemplateID8 = resultInt;
                                 }
                                 else
                                 {
@@ -689,10 +689,10 @@ namespace ValriTia
                             }
                             if (!string.IsNullOrEmpty(vTemplateId9))
                             {
-                                int sID = 0;
-                                if (int.TryParse(vTemplateId9, out sID))
+                                int resultInt = 0;
+                                if (int.TryParse(vTemplateId9, out resultInt))
                                 {
-                                    vData.TemplateID9 = sID;
+                                    vData.TemplateID9 = resultInt;
                                 }
                                 else
                                 {
@@ -701,10 +701,10 @@ namespace ValriTia
                             }
                             if (!string.IsNullOrEmpty(vTemplateId10))
                             {
-                                int sID = 0;
-                                if (int.TryParse(vTemplateId10, out sID))
+                                int resultInt = 0;
+                                if (int.TryParse(vTemplateId10, out resultInt))
                                 {
-                                    vData.TemplateID10 = sID;
+                                    vData.TemplateID10 = resultInt;
                                 }
                                 else
                                 {
@@ -713,10 +713,10 @@ namespace ValriTia
                             }
                             if (!string.IsNullOrEmpty(vTemplateId11))
                             {
-                                int sID = 0;
-                                if (int.TryParse(vTemplateId11, out sID))
+                                int resultInt = 0;
+                                if (int.TryParse(vTemplateId11, out resultInt))
                                 {
-                                    vData.TemplateID11 = sID;
+                                    vData.TemplateID11 = resultInt;
                                 }
                                 else
                                 {
@@ -725,10 +725,10 @@ namespace ValriTia
                             }
                             if (!string.IsNullOrEmpty(vTemplateId12))
                             {
-                                int sID = 0;
-                                if (int.TryParse(vTemplateId12, out sID))
+                                int resultInt = 0;
+                                if (int.TryParse(vTemplateId12, out resultInt))
                                 {
-                                    vData.TemplateID12 = sID;
+                                    vData.TemplateID12 = resultInt;
                                 }
                                 else
                                 {
@@ -737,10 +737,10 @@ namespace ValriTia
                             }
                             if (!string.IsNullOrEmpty(vTemplateId13))
                             {
-                                int sID = 0;
-                                if (int.TryParse(vTemplateId13, out sID))
+                                int resultInt = 0;
+                                if (int.TryParse(vTemplateId13, out resultInt))
                                 {
-                                    vData.TemplateID13 = sID;
+                                    vData.TemplateID13 = resultInt;
                                 }
                                 else
                                 {
@@ -749,10 +749,10 @@ namespace ValriTia
                             }
                             if (!string.IsNullOrEmpty(vTemplateId14))
                             {
-                                int sID = 0;
-                                if (int.TryParse(vTemplateId14, out sID))
+                                int resultInt = 0;
+                                if (int.TryParse(vTemplateId14, out resultInt))
                                 {
-                                    vData.TemplateID14 = sID;
+                                    vData.TemplateID14 = resultInt;
                                 }
                                 else
                                 {
@@ -761,10 +761,10 @@ namespace ValriTia
                             }
                             if (!string.IsNullOrEmpty(vTemplateId15))
                             {
-                                int sID = 0;
-                                if (int.TryParse(vTemplateId15, out sID))
+                                int resultInt = 0;
+                                if (int.TryParse(vTemplateId15, out resultInt))
                                 {
-                                    vData.TemplateID15 = sID;
+                                    vData.TemplateID15 = resultInt;
                                 }
                                 else
                                 {
@@ -773,10 +773,10 @@ namespace ValriTia
                             }
                             if (!string.IsNullOrEmpty(vTemplateId16))
                             {
-                                int sID = 0;
-                                if (int.TryParse(vTemplateId16, out sID))
+                                int resultInt = 0;
+                                if (int.TryParse(vTemplateId16, out resultInt))
                                 {
-                                    vData.TemplateID16 = sID;
+                                    vData.TemplateID16 = resultInt;
                                 }
                                 else
                                 {
@@ -785,10 +785,10 @@ namespace ValriTia
                             }
                             if (!string.IsNullOrEmpty(vTemplateId17))
                             {
-                                int sID = 0;
-                                if (int.TryParse(vTemplateId17, out sID))
+                                int resultInt = 0;
+                                if (int.TryParse(vTemplateId17, out resultInt))
                                 {
-                                    vData.TemplateID17 = sID;
+                                    vData.TemplateID17 = resultInt;
                                 }
                                 else
                                 {
@@ -797,10 +797,10 @@ namespace ValriTia
                             }
                             if (!string.IsNullOrEmpty(vTemplateId18))
                             {
-                                int sID = 0;
-                                if (int.TryParse(vTemplateId18, out sID))
+                                int resultInt = 0;
+                                if (int.TryParse(vTemplateId18, out resultInt))
                                 {
-                                    vData.TemplateID18 = sID;
+                                    vData.TemplateID18 = resultInt;
                                 }
                                 else
                                 {
@@ -809,10 +809,10 @@ namespace ValriTia
                             }
                             if (!string.IsNullOrEmpty(vTemplateId19))
                             {
-                                int sID = 0;
-                                if (int.TryParse(vTemplateId19, out sID))
+                                int resultInt = 0;
+                                if (int.TryParse(vTemplateId19, out resultInt))
                                 {
-                                    vData.TemplateID19 = sID;
+                                    vData.TemplateID19 = resultInt;
                                 }
                                 else
                                 {
@@ -821,10 +821,10 @@ namespace ValriTia
                             }
                             if (!string.IsNullOrEmpty(vTemplateId20))
                             {
-                                int sID = 0;
-                                if (int.TryParse(vTemplateId20, out sID))
+                                int resultInt = 0;
+                                if (int.TryParse(vTemplateId20, out resultInt))
                                 {
-                                    vData.TemplateID20 = sID;
+                                    vData.TemplateID20 = resultInt;
                                 }
                                 else
                                 {
@@ -833,10 +833,10 @@ namespace ValriTia
                             }
                             if (!string.IsNullOrEmpty(vTemplateId21))
                             {
-                                int sID = 0;
-                                if (int.TryParse(vTemplateId21, out sID))
+                                int resultInt = 0;
+                                if (int.TryParse(vTemplateId21, out resultInt))
                                 {
-                                    vData.TemplateID21 = sID;
+                                    vData.TemplateID21 = resultInt;
                                 }
                                 else
                                 {
@@ -845,10 +845,10 @@ namespace ValriTia
                             }
                             if (!string.IsNullOrEmpty(vTemplateId22))
                             {
-                                int sID = 0;
-                                if (int.TryParse(vTemplateId22, out sID))
+                                int resultInt = 0;
+                                if (int.TryParse(vTemplateId22, out resultInt))
                                 {
-                                    vData.TemplateID22 = sID;
+                                    vData.TemplateID22 = resultInt;
                                 }
                                 else
                                 {
@@ -857,10 +857,10 @@ namespace ValriTia
                             }
                             if (!string.IsNullOrEmpty(vTemplateId23))
                             {
-                                int sID = 0;
-                                if (int.TryParse(vTemplateId23, out sID))
+                                int resultInt = 0;
+                                if (int.TryParse(vTemplateId23, out resultInt))
                                 {
-                                    vData.TemplateID23 = sID;
+                                    vData.TemplateID23 = resultInt;
                                 }
                                 else
                                 {
@@ -869,10 +869,10 @@ namespace ValriTia
                             }
                             if (!string.IsNullOrEmpty(vTemplateId24))
                             {
-                                int sID = 0;
-                                if (int.TryParse(vTemplateId24, out sID))
+                                int resultInt = 0;
+                                if (int.TryParse(vTemplateId24, out resultInt))
                                 {
-                                    vData.TemplateID24 = sID;
+                                    vData.TemplateID24 = resultInt;
                                 }
                                 else
                                 {
@@ -906,10 +906,10 @@ namespace ValriTia
 
                             if (!string.IsNullOrEmpty(vRegistDate))
                             {
-                                DateTime sID = CommonDefine.NullDate;
-                                if (DateTime.TryParse(vRegistDate, out sID))
+                                DateTime resultDt = CommonDefine.NullDate;
+                                if (DateTime.TryParse(vRegistDate, out resultDt))
                                 {
-                                    vData.RegistDate = sID;
+                                    vData.RegistDate = resultDt;
                                 }
                                 else
                                 {
@@ -919,10 +919,10 @@ namespace ValriTia
 
                             if (!string.IsNullOrEmpty(vUpdateDate))
                             {
-                                DateTime sID = CommonDefine.NullDate;
-                                if (DateTime.TryParse(vUpdateDate, out sID))
+                                DateTime resultDt = CommonDefine.NullDate;
+                                if (DateTime.TryParse(vUpdateDate, out resultDt))
                                 {
-                                    vData.UpdateDate = sID;
+                                    vData.UpdateDate = resultDt;
                                 }
                                 else
                                 {

@@ -149,10 +149,10 @@ namespace ValriTia
                             // 登録日時.
                             if (!string.IsNullOrEmpty(registDate))
                             {
-                                var nullDate = CommonDefine.NullDate;
-                                if (DateTime.TryParse(registDate, out nullDate))
+                                var tempDate = CommonDefine.NullDate;
+                                if (DateTime.TryParse(registDate, out tempDate))
                                 {
-                                    timer.RegistDate = nullDate;
+                                    timer.RegistDate = tempDate;
                                 }
                                 else
                                 {
@@ -163,10 +163,10 @@ namespace ValriTia
                             // 更新日時.
                             if (!string.IsNullOrEmpty(updateDate))
                             {
-                                var nullDate = CommonDefine.NullDate;
-                                if (DateTime.TryParse(updateDate, out nullDate))
+                                var tempDate = CommonDefine.NullDate;
+                                if (DateTime.TryParse(updateDate, out tempDate))
                                 {
-                                    timer.UpdateDate = nullDate;
+                                    timer.UpdateDate = tempDate;
                                 }
                                 else
                                 {
@@ -314,10 +314,10 @@ namespace ValriTia
                             // 登録日時.
                             if (!string.IsNullOrEmpty(registDate))
                             {
-                                var nullDate = CommonDefine.NullDate;
-                                if (DateTime.TryParse(registDate, out nullDate))
+                                var tempDate = CommonDefine.NullDate;
+                                if (DateTime.TryParse(registDate, out tempDate))
                                 {
-                                    timer.RegistDate = nullDate;
+                                    timer.RegistDate = tempDate;
                                 }
                                 else
                                 {
@@ -328,10 +328,10 @@ namespace ValriTia
                             // 更新日時.
                             if (!string.IsNullOrEmpty(updateDate))
                             {
-                                var nullDate = CommonDefine.NullDate;
-                                if (DateTime.TryParse(updateDate, out nullDate))
+                                var tempDate = CommonDefine.NullDate;
+                                if (DateTime.TryParse(updateDate, out tempDate))
                                 {
-                                    timer.UpdateDate = nullDate;
+                                    timer.UpdateDate = tempDate;
                                 }
                                 else
                                 {
@@ -482,10 +482,10 @@ namespace ValriTia
                             // 登録日時.
                             if (!string.IsNullOrEmpty(registDate))
                             {
-                                var nullDate = CommonDefine.NullDate;
-                                if (DateTime.TryParse(registDate, out nullDate))
+                                var tempDate = CommonDefine.NullDate;
+                                if (DateTime.TryParse(registDate, out tempDate))
                                 {
-                                    timer.RegistDate = nullDate;
+                                    timer.RegistDate = tempDate;
                                 }
                                 else
                                 {
@@ -496,10 +496,10 @@ namespace ValriTia
                             // 更新日時.
                             if (!string.IsNullOrEmpty(updateDate))
                             {
-                                var nullDate = CommonDefine.NullDate;
-                                if (DateTime.TryParse(updateDate, out nullDate))
+                                var tempDate = CommonDefine.NullDate;
+                                if (DateTime.TryParse(updateDate, out tempDate))
                                 {
-                                    timer.UpdateDate = nullDate;
+                                    timer.UpdateDate = tempDate;
                                 }
                                 else
                                 {

@@ -146,10 +146,10 @@ namespace ValriTia
                         //shop_id
                         if ( !string.IsNullOrEmpty( sShopId ) )
                         {
-                            long work10;
-                            if ( long.TryParse( sShopId, out work10 ) )
+                            long workLong;
+                            if ( long.TryParse( sShopId, out workLong ) )
                             {
-                                info.ShopID = work10;
+                                info.ShopID = workLong;
                             }
                             else
                             {
@@ -174,10 +174,10 @@ namespace ValriTia
                         //update_count
                         if ( !string.IsNullOrEmpty( sUpdateCount ) )
                         {
-                            int work3;
-                            if ( int.TryParse( sUpdateCount, out work3 ) )
+                            int workInt;
+                            if ( int.TryParse( sUpdateCount, out workInt ) )
                             {
-                                info.Count = work3;
+                                info.Count = workInt;
                             }
                             else
                             {
@@ -294,10 +294,10 @@ namespace ValriTia
                             //shop_id
                             if ( !string.IsNullOrEmpty( sShopId ) )
                             {
-                                long work10;
-                                if ( long.TryParse( sShopId, out work10 ) )
+                                long workLong;
+                                if ( long.TryParse( sShopId, out workLong ) )
                                 {
-                                    rowInfo.ShopID = work10;
+                                    rowInfo.ShopID = workLong;
                                 }
                                 else
                                 {
@@ -322,10 +322,10 @@ namespace ValriTia
                             //update_count
                             if ( !string.IsNullOrEmpty( sUpdateCount ) )
                             {
-                                int work3;
-                                if ( int.TryParse( sUpdateCount, out work3 ) )
+                                int workInt;
+                                if ( int.TryParse( sUpdateCount, out workInt ) )
                                 {
-                                    rowInfo.Count = work3;
+                                    rowInfo.Count = workInt;
                                 }
                                 else
                                 {
@@ -620,10 +620,10 @@ namespace ValriTia
                         //theme_id
                         if ( !string.IsNullOrEmpty( sThemeId ) )
                         {
-                            long work10;
-                            if ( long.TryParse( sThemeId, out work10 ) )
+                            long workLong;
+                            if ( long.TryParse( sThemeId, out workLong ) )
                             {
-                                info.ThemeID = work10;
+                                info.ThemeID = workLong;
                             }
                             else
                             {
@@ -638,10 +638,10 @@ namespace ValriTia
                         //server_id
                         if ( !string.IsNullOrEmpty( sServerId ) )
                         {
-                            int work10;
-                            if ( int.TryParse( sServerId, out work10 ) )
+                            int workInt;
+                            if ( int.TryParse( sServerId, out workInt ) )
                             {
-                                info.ServerID = work10;
+                                info.ServerID = workInt;
                             }
                             else
                             {
@@ -652,10 +652,10 @@ namespace ValriTia
                         //schedule_date
                         if ( !string.IsNullOrEmpty( sScheduleDate ) && sScheduleDate != "0000-00-00 00:00:00" )
                         {
-                            DateTime work11 = CommonDefine.NullDate;
-                            if ( DateTime.TryParse( sScheduleDate, out work11 ) )
+                            DateTime workDate = CommonDefine.NullDate;
+                            if ( DateTime.TryParse( sScheduleDate, out workDate ) )
                             {
-                                info.ScheduleDate = work11;
+                                info.ScheduleDate = workDate;
                             }
                             else
                             {
@@ -670,10 +670,10 @@ namespace ValriTia
                         //last_schedule_date
                         if ( !string.IsNullOrEmpty( sLastScheduleDate ) && sLastScheduleDate != "0000-00-00 00:00:00" )
                         {
-                            DateTime work11 = CommonDefine.NullDate;
-                            if ( DateTime.TryParse( sLastScheduleDate, out work11 ) )
+                            DateTime workDate = CommonDefine.NullDate;
+                            if ( DateTime.TryParse( sLastScheduleDate, out workDate ) )
                             {
-                                info.LastScheduleDate = work11;
+                                info.LastScheduleDate = workDate;
                             }
                             else
                             {
@@ -688,10 +688,10 @@ namespace ValriTia
                         //between_day
                         if ( !string.IsNullOrEmpty( sBetweenDay ) )
                         {
-                            int work12;
-                            if ( int.TryParse( sBetweenDay, out work12 ) )
+                            int workInt;
+                            if ( int.TryParse( sBetweenDay, out workInt ) )
                             {
-                                info.BetweenDay = work12;
+                                info.BetweenDay = workInt;
                             }
                             else
                             {
@@ -813,10 +813,10 @@ namespace ValriTia
                             //theme_id
                             if ( !string.IsNullOrEmpty( sThemeId ) )
                             {
-                                long work10;
-                                if ( long.TryParse( sThemeId, out work10 ) )
+                                long workLong;
+                                if ( long.TryParse( sThemeId, out workLong ) )
                                 {
-                                    rowInfo.ThemeID = work10;
+                                    rowInfo.ThemeID = workLong;
                                 }
                                 else
                                 {
@@ -831,10 +831,10 @@ namespace ValriTia
                             //server_id
                             if ( !string.IsNullOrEmpty( sServerId ) )
                             {
-                                int work10;
-                                if ( int.TryParse( sServerId, out work10 ) )
+                                int workInt;
+                                if ( int.TryParse( sServerId, out workInt ) )
                                 {
-                                    rowInfo.ServerID = work10;
+                                    rowInfo.ServerID = workInt;
                                 }
                                 else
                                 {
@@ -845,10 +845,10 @@ namespace ValriTia
                             //schedule_date
                             if ( !string.IsNullOrEmpty( sScheduleDate ) && sScheduleDate != "0000-00-00 00:00:00" )
                             {
-                                DateTime work11 = CommonDefine.NullDate;
-                                if ( DateTime.TryParse( sScheduleDate, out work11 ) )
+                                DateTime workDate = CommonDefine.NullDate;
+                                if ( DateTime.TryParse( sScheduleDate, out workDate ) )
                                 {
-                                    rowInfo.ScheduleDate = work11;
+                                    rowInfo.ScheduleDate = workDate;
                                 }
                                 else
                                 {
@@ -863,10 +863,10 @@ namespace ValriTia
                             //last_schedule_date
                             if ( !string.IsNullOrEmpty( sLastScheduleDate ) && sLastScheduleDate != "0000-00-00 00:00:00" )
                             {
-                                DateTime work11 = CommonDefine.NullDate;
-                                if ( DateTime.TryParse( sLastScheduleDate, out work11 ) )
+                                DateTime workDate = CommonDefine.NullDate;
+                                if ( DateTime.TryParse( sLastScheduleDate, out workDate ) )
                                 {
-                                    rowInfo.LastScheduleDate = work11;
+                                    rowInfo.LastScheduleDate = workDate;
                                 }
                                 else
                                 {
@@ -881,10 +881,10 @@ namespace ValriTia
                             //between_day
                             if ( !string.IsNullOrEmpty( sBetweenDay ) )
                             {
-                                int work12;
-                                if ( int.TryParse( sBetweenDay, out work12 ) )
+                                int workInt;
+                                if ( int.TryParse( sBetweenDay, out workInt ) )
                                 {
-                                    rowInfo.BetweenDay = work12;
+                                    rowInfo.BetweenDay = workInt;
                                 }
                                 else
                                 {
@@ -1183,10 +1183,10 @@ namespace ValriTia
                             //theme_id
                             if ( !string.IsNullOrEmpty( sThemeId ) )
                             {
-                                long work10;
-                                if ( long.TryParse( sThemeId, out work10 ) )
+                                long workLong;
+                                if ( long.TryParse( sThemeId, out workLong ) )
                                 {
-                                    info.ThemeID = work10;
+                                    info.ThemeID = workLong;
                                 }
                                 else
                                 {
@@ -1201,10 +1201,10 @@ namespace ValriTia
                             //write_date
                             if ( !string.IsNullOrEmpty( sWriteDate ) && sWriteDate != "0000-00-00 00:00:00" )
                             {
-                                DateTime work11 = CommonDefine.NullDate;
-                                if ( DateTime.TryParse( sWriteDate, out work11 ) )
+                                DateTime workDate = CommonDefine.NullDate;
+                                if ( DateTime.TryParse( sWriteDate, out workDate ) )
                                 {
-                                    info.WriteDate = work11;
+                                    info.WriteDate = workDate;
                                 }
                                 else
                                 {
