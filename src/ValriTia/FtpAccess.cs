@@ -137,9 +137,8 @@ namespace ValriTia
         /// <returns>Ftpクライアンアント</returns>
         private FtpClient GetFtpClient()
         {
-            string host = FtpHost;
             FtpClient ftpClient = new FtpClient();
-            ftpClient.Host = host;
+            ftpClient.Host = FtpHost;
             ftpClient.Port = 21;
             ftpClient.Credentials = new NetworkCredential(FtpUserId, FtpUserPassword);
             ftpClient.ConnectTimeout = 5000;

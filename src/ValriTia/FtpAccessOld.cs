@@ -112,9 +112,9 @@ namespace ValriTia
         response.Close();
         errCode = FtpErrCode.SUCCESS;
       }
-      catch ( Exception prm )
+      catch ( Exception ex )
       {
-        Log.Output(Log.LogKindError, "FTPファイルアップロードエラー", prm.ToString(), false);
+        Log.Output(Log.LogKindError, "FTPファイルアップロードエラー", ex.ToString(), false);
         errCode = FtpErrCode.FAILD;
       }
 
@@ -139,10 +139,10 @@ namespace ValriTia
         // ふつうはプロキシを使用しないからnullをセットしないと受付でエラーになる
         request.Proxy = null;
       }
-      catch ( System.Exception prm )
+      catch ( System.Exception ex )
       {
         //エラーログ出力
-        Log.Output(Log.LogKindError, "FTP WebRequest生成失敗", prm.ToString(), false);
+        Log.Output(Log.LogKindError, "FTP WebRequest生成失敗", ex.ToString(), false);
       }
       
       return request;

@@ -1304,10 +1304,9 @@ namespace ValriTia
         {
             List<TimeRankEntity> retEntityList = new List<TimeRankEntity>();
 
-            List<TimeRankEntity> tmpList = prmTimeRankList;
             DateTime tgtDate_From = prmDate;
             DateTime tgtDate_To = prmDate.AddDays( 1 );
-            foreach ( TimeRankEntity info in tmpList )
+            foreach ( TimeRankEntity info in prmTimeRankList )
             {
                 DateTime workDate = info.WriteDate;
                 if ( DateTime.Compare( workDate, tgtDate_From ) >= 0 && DateTime.Compare( workDate, tgtDate_To ) < 0 )
