@@ -630,15 +630,14 @@ namespace TimeRankGetter
             {
                 foreach (long themeId in errorCountDic.Keys)
                 {
-                    int intThemeId = (int)themeId;
                     //エラー回数が1日の取得回数以上ならばエラーフラグを立てる
                     string checkError = "0";
-                    if (errorCountDic[intThemeId] >= 1440 / collectionIntervalMin)
+                    if (errorCountDic[themeId] >= 1440 / collectionIntervalMin)
                     {
                         checkError = "1";
                     }
                     //テーママスタのエラーフラグを更新
-                    ThemeMasterEntity checkErrorEntity = this.themeDic[intThemeId];
+                    ThemeMasterEntity checkErrorEntity = this.themeDic[themeId];
                     checkErrorEntity.CheckError = checkError;
                     checkErrorEntity.UpdateDate = DateTime.Now;
                     PhpAccess.UpdateThemeMaster(checkErrorEntity);
@@ -844,11 +843,11 @@ namespace TimeRankGetter
                     int iNowCount = 0;
 
                     //前回取得された店舗ID一覧を控える変数
-                    List<string> nowShopIdList = new List<string>();
+                    List<string> lastShopIdList = new List<string>();
                     if (File.Exists(jsonPath))
                     {
                         string jsonString = ValriTia.FileAccess.ReadFile(jsonPath);
-                        nowShopIdList = JsonConvert.DeserializeObject<List<string>>(jsonString);
+                        lastShopIdList = JsonConvert.DeserializeObject<List<string>>(jsonString);
                     }
 
                     //今回読み取った店舗ID一覧を控える変数
@@ -905,13 +904,13 @@ namespace TimeRankGetter
                             bool isChangeFlag = false;
 
                             //前回のリストに店舗があるか
-                            if (!nowShopIdList.Contains(shopId))
+                            if (!lastShopIdList.Contains(shopId))
                             {
                                 isChangeFlag = true;
                             }
                             else
                             {
-                                foreach (string oldShopId in nowShopIdList)
+                                foreach (string oldShopId in lastShopIdList)
                                 {
                                     if (oldShopId == shopId)
                                     {
