@@ -377,15 +377,15 @@ namespace TimeRankGetter
                     // Shops come from the theme's time-rank state rows. Each shop id is then
                     // looked up, and a result with ShopID 0 is treated as not found and skipped. A
                     // shop that appears twice in the state rows is listed twice.
-                    var timerateStateList = PhpAccess.SelectTimeRankStateByThemeId(themeId);
-                    foreach (var timeRankListItem in timerateStateList)
+                    var timeRankStateList = PhpAccess.SelectTimeRankStateByThemeId(themeId);
+                    foreach (var timeRankState in timeRankStateList)
                     {
-                        var shops = PhpAccess.SelectShopMaster(timeRankListItem.ShopID);
-                        if (shops.ShopID != 0)
+                        var shop = PhpAccess.SelectShopMaster(timeRankState.ShopID);
+                        if (shop.ShopID != 0)
                         {
                             // The shop name is shown and the shop id is kept as the value. The
                             // timer lookup later parses this value back to long.
-                            shopDt.Rows.Add(shops.ShopName, shops.ShopID);
+                            shopDt.Rows.Add(shop.ShopName, shop.ShopID);
                         }
                     }
 
