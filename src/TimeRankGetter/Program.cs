@@ -27,12 +27,12 @@ namespace TimeRankGetter
             {
                 try
                 {
-                    string[] arrProcessIDARGS = Environment.GetCommandLineArgs();
+                    string[] commandLineArgs = Environment.GetCommandLineArgs();
                     // GetCommandLineArgs puts the executable path at index 0, so index 2 expects a
                     // layout such as "app.exe /up 1234". A missing or non-numeric token throws,
                     // and the empty catch swallows it.
-                    int processidNo = (Convert.ToInt32(arrProcessIDARGS[2]));
-                    System.Diagnostics.Process p = System.Diagnostics.Process.GetProcessById(processidNo);
+                    int processId = Convert.ToInt32(commandLineArgs[2]);
+                    System.Diagnostics.Process p = System.Diagnostics.Process.GetProcessById(processId);
                     // Waiting here means the old process has ended before the delete below runs.
                     // If no process has that ID, GetProcessById throws and the wait is skipped.
                     p.CloseMainWindow();
