@@ -56,7 +56,7 @@ namespace TimeRankGetter.Tests
             Assert.Equal(new long[] { 101, 102 }, PhpAccess.SelectShopMaster(1).Select(s => s.ShopID));
             var prefs = PhpAccess.FindPrefMaster().ToDictionary(p => p.PrefID, p => p.PrefName);
             var schedules = PhpAccess.FindTimeRankSchedule().ToDictionary(s => s.ThemeID);
-            var themes = PhpAccess.FindThemeMaster();
+            var themes = PhpAccess.FindThemeMaster().Where(t => t.ThemeID <= 5).ToList(); // the stand-in's five; DaySaveTests add their own
 
             Assert.Equal(5, themes.Count);
             Assert.Equal("東京都", prefs[themes[0].PrefID]);

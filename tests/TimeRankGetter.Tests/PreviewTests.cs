@@ -31,6 +31,8 @@ namespace TimeRankGetter.Tests
         // shows the form (its load starts the first reload) and runs the given steps while that reload is still busy
         static FrmTimeRankPreview ShowAndSettle(Type idType, Action<FrmTimeRankPreview> whileBusy)
         {
+            // as under Application.Run, so that the worker's progress and completion come back to this thread
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             var form = new FrmTimeRankPreview(Themes(idType));
             form.Show();
             var worker = (BackgroundWorker)TestEnv.Field(form, "BgwReloadTimeRank");
